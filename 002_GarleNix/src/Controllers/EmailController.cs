@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using GarleNix.Forms;
 using GarleNix.Models;
-using GarleNix.NORVIVO_OL_LIB.Models;
 using Exception = System.Exception;
 using Application = System.Windows.Forms.Application;
 
@@ -110,7 +109,7 @@ namespace GarleNix.Controllers
                 }
 
                 olEmailItems = new List<OutlookEmaiModel>();
-                prgsBar = new ProgressStatus(ProgressBarStyle.Blocks, 0, emailItems.Count);
+                prgsBar = new ProgressStatus(ProgressBarStyle.Blocks, 0, emailItems.Count, 0);
                 prgsBar.Show();
 
 
@@ -261,7 +260,7 @@ namespace GarleNix.Controllers
         /// <param name="vtEmailModels"></param>
         public void createEmails(List<NorvivoEmailModel> vtEmailModels)
         {
-            ProgressStatus prgsBar = new ProgressStatus(ProgressBarStyle.Blocks, 0, vtEmailModels.Count);
+            ProgressStatus prgsBar = new ProgressStatus(ProgressBarStyle.Blocks, 0, vtEmailModels.Count, 0);
             prgsBar.Show();
             for (Int32 cntI = 0; cntI < vtEmailModels.Count; cntI++)
             {
