@@ -9,6 +9,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using Dict = System.Collections.Generic.Dictionary<string, object>;
 
 namespace CrmServer
 {
@@ -21,7 +22,7 @@ namespace CrmServer
     internal class Module
     {
         public string Name, Label, Prefix;
-        public Dictionary<string, object> Info;
+        public Dict Info;
         public List<Field> Fields = new List<Field>();
         public int LastNumber;
     }
@@ -29,15 +30,15 @@ namespace CrmServer
     internal class Record
     {
         public Module Module;
-        public string Id;
-        public Dictionary<string, object> Values = new Dictionary<string, object>();
+        public string Id, ByKey;
+        public Dict Values = new Dict();
         public long Stamp;
-        public string ByKey;
         public bool Deleted;
     }
 
     /// <summary>
-    /// Stand-in only. One instance serves every request, one at a time.
+    /// Stand-in only. One instance serves every request, one at a time. Every change to a record
+    /// stamps it with the next value of a change counter; sync tokens are such stamps.
     /// </summary>
     internal class Crm
     {
@@ -49,8 +50,7 @@ namespace CrmServer
         };
 
         private static readonly string[] systemKeys = { "id", "modifiedtime", "_id", "_modifiedtime" };
-
-        private readonly Dictionary<string, object[]> users = new Dictionary<string, object[]>();
+        private readonly Dictionary<string, string[]> users = new Dictionary<string, string[]>();
         private readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
         private readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
         private readonly Dictionary<string, Module> modules = new Dictionary<string, Module>();
@@ -62,36 +62,38 @@ namespace CrmServer
 
         public Crm(string dataText)
         {
-            Dictionary<string, object> data = (Dictionary<string, object>)Program.Decode(dataText);
+            Dict data = (Dict)Program.Decode(dataText);
             version = (string)data["version"];
-            foreach (Dictionary<string, object> user in (object[])data["users"])
+            foreach (Dict user in (object[])data["users"])
             {
-                users[(string)user["userName"]] = new object[] { user["accessKey"], user["userId"] };
+                users[(string)user["userName"]] = new[] { (string)user["accessKey"], (string)user["userId"] };
             }
 
-            foreach (Dictionary<string, object> m in (object[])data["modules"])
+            foreach (Dict m in (object[])data["modules"])
             {
                 Module module = new Module { Name = (string)m["name"], Label = (string)m["label"], Prefix = (string)m["idPrefix"], Info = m };
-                foreach (Dictionary<string, object> f in (object[])m["fields"])
+                foreach (object[] f in (object[])m["fields"])
                 {
                     module.Fields.Add(new Field
                     {
-                        Name = (string)f["name"],
-                        Label = (string)f["label"],
-                        Type = (string)f["type"],
-                        Mandatory = f.ContainsKey("mandatory") && (bool)f["mandatory"],
-                        Default = f.ContainsKey("default") ? (string)f["default"] : string.Empty,
+                        Name = (string)f[0],
+                        Label = (string)f[1],
+                        Type = (string)f[2],
+                        Mandatory = f.Length > 3 && (bool)f[3],
+                        Default = f.Length > 4 ? (string)f[4] : string.Empty,
                     });
                 }
 
                 modules[module.Name] = module;
             }
 
-            foreach (Dictionary<string, object> r in (object[])data["records"])
+            // Starting records count as changed at stamps 1..n, in file order.
+            foreach (Dict r in (object[])data["records"])
             {
                 Record record = new Record { Module = GetModule((string)r["module"]), Id = (string)r["id"] };
                 record.Module.LastNumber = Math.Max(record.Module.LastNumber, int.Parse(record.Id.Split('x')[1]));
-                SetValues(record, (Dictionary<string, object>)r["values"]);
+                record.Module.Fields.ForEach(f => record.Values[f.Name] = f.Default);
+                SetValues(record, (Dict)r["values"]);
                 record.Values["id"] = record.Id;
                 Touch(record, null);
                 records[record.Id] = record;
@@ -111,12 +113,12 @@ namespace CrmServer
                 return Login(form["username"], form["accessKey"]);
             }
 
-            string session = form["sessionName"] ?? string.Empty;
             if (!operations.Contains(operation))
             {
                 throw new CrmException("UNKNOWN_OPERATION", "Unknown operation: " + operation);
             }
 
+            string session = form["sessionName"] ?? string.Empty;
             if (!sessions.ContainsKey(session))
             {
                 throw new CrmException("INVALID_SESSIONID", "Session identifier provided is invalid.");
@@ -134,13 +136,16 @@ namespace CrmServer
                 case "query":
                     return Query(form["query"] ?? string.Empty);
                 case "retrieve":
-                    return Output(Find(form["id"]));
+                    return new Dict(Find(form["id"]).Values);
                 case "create":
-                    return Create(GetModule(form["elementType"]), Element(form["element"]), null);
+                    return new Dict(NewRecord(GetModule(form["elementType"]), Element(form["element"]), null, false).Values);
                 case "update":
-                    return Update(Element(form["element"]), true);
                 case "revise":
-                    return Update(Element(form["element"]), false);
+                    Dict element = Element(form["element"]);
+                    Record record = Find(Str(element, "id"));
+                    record.Values = Merge(record, element, operation == "update");
+                    Touch(record, null);
+                    return new Dict(record.Values);
                 case "wsapp_register":
                     string key = Guid.NewGuid().ToString("N");
                     maps[key] = new Dictionary<string, string>();
@@ -152,16 +157,14 @@ namespace CrmServer
                     return SyncGet(form["key"], GetModule(form["module"]), form["token"]);
                 case "wsapp_put":
                     return SyncPut(form["key"], Rows(form["element"]));
-                case "wsapp_map":
-                    return SyncMap(form["key"], Rows(form["element"]));
                 default:
-                    throw new CrmException("UNKNOWN_OPERATION", "Unknown operation: " + operation);
+                    return SyncMap(form["key"], Rows(form["element"]));
             }
         }
 
-        private static Dictionary<string, object> Map(params object[] pairs)
+        private static Dict Map(params object[] pairs)
         {
-            Dictionary<string, object> map = new Dictionary<string, object>();
+            Dict map = new Dict();
             for (int i = 0; i + 1 < pairs.Length; i += 2)
             {
                 map[(string)pairs[i]] = pairs[i + 1];
@@ -170,9 +173,10 @@ namespace CrmServer
             return map;
         }
 
-        private static string Now()
+        private static string Str(Dict map, string key)
         {
-            return DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            object value;
+            return map.TryGetValue(key, out value) ? Convert.ToString(value, CultureInfo.InvariantCulture) : null;
         }
 
         private object GetChallenge(string userName)
@@ -188,20 +192,21 @@ namespace CrmServer
             return Map("token", token, "serverTime", now, "expireTime", now + 300);
         }
 
+        /// <summary>
+        /// accessKey must be the lower-case hex MD5 of the last challenge token + the user's key.
+        /// </summary>
         private object Login(string userName, string accessKey)
         {
             string token;
-            if (userName == null || !users.ContainsKey(userName) || !tokens.TryGetValue(userName, out token)
-                || !string.Equals(Md5(token + (string)users[userName][0]), accessKey ?? string.Empty, StringComparison.OrdinalIgnoreCase))
+            if (userName == null || !tokens.TryGetValue(userName, out token) || accessKey != Md5(token + users[userName][0]))
             {
                 throw new CrmException("INVALID_USER_CREDENTIALS", "Invalid username or password");
             }
 
             tokens.Remove(userName);
             string session = Guid.NewGuid().ToString("N");
-            string userId = (string)users[userName][1];
-            sessions[session] = userId;
-            return Map("sessionName", session, "userId", userId, "version", "0.22", "norvivoVersion", version);
+            sessions[session] = users[userName][1];
+            return Map("sessionName", session, "userId", users[userName][1], "version", "0.22", "norvivoVersion", version);
         }
 
         private static string Md5(string text)
@@ -217,7 +222,7 @@ namespace CrmServer
             Module module;
             if (name == null || !modules.TryGetValue(name, out module))
             {
-                throw new CrmException("ACCESS_DENIED", "Permission to perform the operation is denied for name");
+                throw new CrmException("ACCESS_DENIED", "Permission to perform the operation is denied for " + name);
             }
 
             return module;
@@ -225,7 +230,7 @@ namespace CrmServer
 
         private object Describe(Module module)
         {
-            Dictionary<string, object> result = Map("label", module.Label, "name", module.Name, "idPrefix", module.Prefix);
+            Dict result = Map("label", module.Label, "name", module.Name, "idPrefix", module.Prefix);
             foreach (string key in new[] { "createable", "updateable", "deleteable", "retrieveable", "isEntity" })
             {
                 result[key] = module.Info[key];
@@ -237,22 +242,20 @@ namespace CrmServer
 
         private object ListTypes(string fieldTypeList)
         {
-            object[] wanted = string.IsNullOrEmpty(fieldTypeList) ? new object[0] : (Program.Decode(fieldTypeList) as object[] ?? new object[0]);
-            Dictionary<string, object> information = new Dictionary<string, object>();
-            foreach (Module module in modules.Values)
+            object[] wanted = (string.IsNullOrEmpty(fieldTypeList) ? null : Program.Decode(fieldTypeList) as object[]) ?? new object[0];
+            Dict information = new Dict();
+            foreach (Module module in modules.Values.Where(m => wanted.Length == 0 || m.Fields.Any(f => wanted.Contains(f.Type))))
             {
-                if (wanted.Length == 0 || module.Fields.Any(f => wanted.Contains(f.Type)))
-                {
-                    information[module.Name] = Map("label", module.Label, "isEntity", module.Info["isEntity"]);
-                }
+                information[module.Name] = Map("label", module.Label, "isEntity", module.Info["isEntity"]);
             }
 
             return Map("types", information.Keys.ToList(), "information", information);
         }
 
         /// <summary>
-        /// SELECT * From Module [WHERE field LIKE 'pattern' (or|and field LIKE 'pattern')...] ;
-        /// with '' for a quote inside a literal; LIKE is case-insensitive, % and _ are wildcards.
+        /// SELECT * From Module [WHERE field LIKE 'pattern' [or|and field LIKE 'pattern']...] ;
+        /// '' is a quote inside a literal; LIKE ignores case, % and _ are its wildcards; "and"
+        /// binds tighter than "or". An empty WHERE matches every record.
         /// </summary>
         private object Query(string query)
         {
@@ -263,11 +266,10 @@ namespace CrmServer
             }
 
             Module module = GetModule(match.Groups[1].Value);
-            // Groups joined by "or"; inside a group, conditions joined by "and".
+            Regex condition = new Regex(@"^\s*(\w+)\s+like\s+'((?:[^']|'')*)'\s*(?:(or|and)\b|$)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             List<List<KeyValuePair<string, Regex>>> groups = new List<List<KeyValuePair<string, Regex>>>();
-            string rest = match.Groups[2].Value;
-            Regex condition = new Regex(@"^\s*(\w+)\s+(like|=)\s+'((?:[^']|'')*)'\s*(?:(or|and)\b|$)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             List<KeyValuePair<string, Regex>> current = new List<KeyValuePair<string, Regex>>();
+            string rest = match.Groups[2].Value;
             while (rest.Trim().Length > 0)
             {
                 Match c = condition.Match(rest);
@@ -276,12 +278,9 @@ namespace CrmServer
                     throw new CrmException("QUERY_SYNTAX_ERROR", "Syntax error in query near: " + rest);
                 }
 
-                string literal = c.Groups[3].Value.Replace("''", "'");
-                string pattern = c.Groups[2].Value == "="
-                    ? Regex.Escape(literal)
-                    : string.Concat(literal.Select(ch => ch == '%' ? ".*" : ch == '_' ? "." : Regex.Escape(ch.ToString())));
+                string pattern = string.Concat(c.Groups[2].Value.Replace("''", "'").Select(ch => ch == '%' ? ".*" : ch == '_' ? "." : Regex.Escape(ch.ToString())));
                 current.Add(new KeyValuePair<string, Regex>(c.Groups[1].Value, new Regex("^" + pattern + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline)));
-                if (!c.Groups[4].Value.Equals("and", StringComparison.OrdinalIgnoreCase))
+                if (!c.Groups[3].Value.Equals("and", StringComparison.OrdinalIgnoreCase))
                 {
                     groups.Add(current);
                     current = new List<KeyValuePair<string, Regex>>();
@@ -293,13 +292,13 @@ namespace CrmServer
             return records.Values
                 .Where(r => !r.Deleted && r.Module == module)
                 .Where(r => groups.Count == 0 || groups.Any(g => g.All(kv => r.Values.ContainsKey(kv.Key) && r.Values[kv.Key] is string && kv.Value.IsMatch((string)r.Values[kv.Key]))))
-                .Select(r => Output(r))
+                .Select(r => new Dict(r.Values))
                 .ToList();
         }
 
-        private static Dictionary<string, object> Element(string text)
+        private static Dict Element(string text)
         {
-            Dictionary<string, object> element = string.IsNullOrEmpty(text) ? null : Program.Decode(text) as Dictionary<string, object>;
+            Dict element = string.IsNullOrEmpty(text) ? null : Program.Decode(text) as Dict;
             if (element == null)
             {
                 throw new CrmException("INVALID_PARAMETER", "element is not a JSON object");
@@ -310,13 +309,8 @@ namespace CrmServer
 
         private static object[] Rows(string text)
         {
-            object decoded = string.IsNullOrEmpty(text) ? new object[0] : Program.Decode(text);
-            if (decoded is Dictionary<string, object>)
-            {
-                return ((Dictionary<string, object>)decoded).Values.ToArray();
-            }
-
-            return decoded as object[] ?? new object[0];
+            object decoded = string.IsNullOrEmpty(text) ? null : Program.Decode(text);
+            return decoded is Dict ? ((Dict)decoded).Values.ToArray() : decoded as object[] ?? new object[0];
         }
 
         private Record Find(string id)
@@ -330,83 +324,64 @@ namespace CrmServer
             return record;
         }
 
-        private static Dictionary<string, object> Output(Record record)
-        {
-            return new Dictionary<string, object>(record.Values);
-        }
-
         /// <summary>
-        /// Values are kept as strings; Events attendees as a list of {name, email}; other
-        /// objects and arrays (an email's attachments) as given.
+        /// Scalars are kept as strings (null as ""); Events attendees ({index: address} or a list)
+        /// as a list of {name, email}, dropped when empty; other objects and lists as given.
         /// </summary>
-        private static void SetValues(Record record, Dictionary<string, object> values)
+        private static void SetValues(Record record, Dict values)
         {
-            foreach (KeyValuePair<string, object> pair in values)
+            foreach (KeyValuePair<string, object> pair in values.Where(p => !systemKeys.Contains(p.Key)))
             {
-                if (systemKeys.Contains(pair.Key))
-                {
-                    continue;
-                }
-
                 object value = pair.Value;
                 if (pair.Key == "attendees" && record.Module.Name == "Events")
                 {
-                    // {index: address} comes in the order of its indexes.
-                    IEnumerable items = value is Dictionary<string, object>
-                        ? ((Dictionary<string, object>)value).OrderBy(p => p.Key.Length).ThenBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Value)
-                        : value is string ? new object[] { value } : value as IEnumerable ?? new object[0];
+                    IEnumerable items = value is Dict
+                        ? ((Dict)value).OrderBy(p => p.Key.Length).ThenBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Value)
+                        : value is string ? new[] { value } : value as IEnumerable ?? new object[0];
                     List<object> attendees = new List<object>();
                     foreach (object item in items)
                     {
-                        Dictionary<string, object> person = item as Dictionary<string, object>;
-                        string email = person != null ? Convert.ToString(person.ContainsKey("email") ? person["email"] : null) : Convert.ToString(item);
-                        string name = person != null && person.ContainsKey("name") ? Convert.ToString(person["name"]) : email;
+                        Dict person = item as Dict;
+                        string email = person != null ? Str(person, "email") : Convert.ToString(item);
+                        string name = (person != null ? Str(person, "name") : null) ?? email;
                         if (!string.IsNullOrEmpty(email))
                         {
-                            attendees.Add(Map("name", string.IsNullOrEmpty(name) ? email : name, "email", email));
+                            attendees.Add(Map("name", name.Length > 0 ? name : email, "email", email));
                         }
                     }
 
+                    record.Values.Remove("attendees");
                     if (attendees.Count > 0)
                     {
                         record.Values["attendees"] = attendees;
                     }
-                    else
-                    {
-                        record.Values.Remove("attendees");
-                    }
-                }
-                else if (value == null)
-                {
-                    record.Values[pair.Key] = string.Empty;
                 }
                 else if (value is bool)
                 {
                     record.Values[pair.Key] = (bool)value ? "1" : "0";
                 }
-                else if (value is IConvertible && !(value is string))
-                {
-                    record.Values[pair.Key] = ((IConvertible)value).ToString(CultureInfo.InvariantCulture);
-                }
                 else
                 {
-                    record.Values[pair.Key] = value;
+                    record.Values[pair.Key] = value is IConvertible || value == null ? Convert.ToString(value, CultureInfo.InvariantCulture) : value;
                 }
             }
         }
 
-        private static void CheckMandatory(Module module, Dictionary<string, object> values)
+        /// <summary>
+        /// For Events, a value under start_time / end_time fills date_start / due_date.
+        /// </summary>
+        private static void CheckMandatory(Module module, Dict values)
         {
             List<string> missing = new List<string>();
             foreach (Field field in module.Fields.Where(f => f.Mandatory))
             {
-                string name = field.Name;
-                if (module.Name == "Events" && (name == "date_start" || name == "due_date") && IsEmpty(values, name))
+                bool empty = IsEmpty(values, field.Name);
+                if (empty && module.Name == "Events" && (field.Name == "date_start" || field.Name == "due_date"))
                 {
-                    name = name == "date_start" ? "start_time" : "end_time";
+                    empty = IsEmpty(values, field.Name == "date_start" ? "start_time" : "end_time");
                 }
 
-                if (IsEmpty(values, name))
+                if (empty)
                 {
                     missing.Add(field.Name);
                 }
@@ -418,7 +393,7 @@ namespace CrmServer
             }
         }
 
-        private static bool IsEmpty(Dictionary<string, object> values, string name)
+        private static bool IsEmpty(Dict values, string name)
         {
             object value;
             return !values.TryGetValue(name, out value) || value == null || (value is string && ((string)value).Trim().Length == 0);
@@ -428,28 +403,20 @@ namespace CrmServer
         {
             record.Stamp = ++counter;
             record.ByKey = byKey;
-            record.Values["modifiedtime"] = Now();
+            record.Values["modifiedtime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
-        /// Builds a new record (defaults, then the given values, then autogenerated numbers) and
-        /// stores it unless dryRun; throws when a mandatory field stays empty.
+        /// Defaults, then the given values, then the autogenerated numbers (default + number);
+        /// stored unless dryRun. Throws when a mandatory field stays empty.
         /// </summary>
-        private Record NewRecord(Module module, Dictionary<string, object> values, string byKey, bool dryRun)
+        private Record NewRecord(Module module, Dict values, string byKey, bool dryRun)
         {
             Record record = new Record { Module = module };
-            foreach (Field field in module.Fields)
-            {
-                record.Values[field.Name] = field.Default;
-            }
-
+            module.Fields.ForEach(f => record.Values[f.Name] = f.Default);
             SetValues(record, values);
             int number = module.LastNumber + 1;
-            foreach (Field field in module.Fields.Where(f => f.Type == "autogenerated"))
-            {
-                record.Values[field.Name] = field.Default + number;
-            }
-
+            module.Fields.Where(f => f.Type == "autogenerated").ToList().ForEach(f => record.Values[f.Name] = f.Default + number);
             CheckMandatory(module, record.Values);
             if (!dryRun)
             {
@@ -463,40 +430,22 @@ namespace CrmServer
             return record;
         }
 
-        private Dictionary<string, object> Create(Module module, Dictionary<string, object> element, string byKey)
-        {
-            return Output(NewRecord(module, element, byKey, false));
-        }
-
         /// <summary>
-        /// update replaces the values (fields left out take their default, the id and numbers
-        /// stay); revise changes only the given fields. Throws before changing anything.
+        /// The record's new values without storing them: replace = fields left out take their
+        /// default (id and autogenerated numbers stay), else only the given fields change.
         /// </summary>
-        private Dictionary<string, object> Update(Dictionary<string, object> element, bool replace)
+        private static Dict Merge(Record record, Dict values, bool replace)
         {
-            Record record = Find(element.ContainsKey("id") ? Convert.ToString(element["id"]) : null);
-            Record changed = Merge(record, element, replace);
-            record.Values = changed.Values;
-            Touch(record, null);
-            return Output(record);
-        }
-
-        private static Record Merge(Record record, Dictionary<string, object> values, bool replace)
-        {
-            Record changed = new Record { Module = record.Module, Id = record.Id, Values = new Dictionary<string, object>(record.Values) };
+            Record changed = new Record { Module = record.Module, Values = new Dict(record.Values) };
             if (replace)
             {
-                foreach (Field field in record.Module.Fields.Where(f => f.Type != "autogenerated"))
-                {
-                    changed.Values[field.Name] = field.Default;
-                }
-
+                record.Module.Fields.Where(f => f.Type != "autogenerated").ToList().ForEach(f => changed.Values[f.Name] = f.Default);
                 changed.Values.Remove("attendees");
             }
 
             SetValues(changed, values);
             CheckMandatory(changed.Module, changed.Values);
-            return changed;
+            return changed.Values;
         }
 
         private Dictionary<string, string> SyncMapping(string key)
@@ -516,8 +465,9 @@ namespace CrmServer
         }
 
         /// <summary>
-        /// Changes of the module after token (a change counter), oldest first, at most one page,
-        /// leaving out the changes this key put itself.
+        /// Changes of the module after token, oldest first, at most one page, leaving out those
+        /// this key put itself. lastModifiedTime is the last stamp of a full page (more = true),
+        /// else the current counter.
         /// </summary>
         private object SyncGet(string key, Module module, string tokenText)
         {
@@ -525,7 +475,7 @@ namespace CrmServer
             long token;
             long.TryParse(tokenText, NumberStyles.Integer, CultureInfo.InvariantCulture, out token);
             List<object> created = new List<object>(), updated = new List<object>(), deleted = new List<object>();
-            long last = token;
+            long last = Math.Max(token, counter);
             bool more = false;
             int count = 0;
             foreach (Record record in records.Values.Where(r => r.Module == module && r.Stamp > token && r.ByKey != key).OrderBy(r => r.Stamp))
@@ -550,12 +500,12 @@ namespace CrmServer
                     continue;
                 }
 
-                Dictionary<string, object> row = Output(record);
+                Dict row = new Dict(record.Values);
                 row["_id"] = record.Id;
                 row["_modifiedtime"] = record.Values["modifiedtime"];
+                row.Remove("id");
                 if (clientId == null)
                 {
-                    row.Remove("id");
                     created.Add(row);
                 }
                 else
@@ -574,7 +524,8 @@ namespace CrmServer
         }
 
         /// <summary>
-        /// Rows {id, module, mode, values, crmid?}: all rows are checked before any is applied.
+        /// Rows {id, module, mode, values, crmid?}. A first pass checks every row, so a bad row
+        /// changes nothing; the second applies them.
         /// </summary>
         private object SyncPut(string key, object[] rows)
         {
@@ -585,22 +536,21 @@ namespace CrmServer
                 bool apply = pass == 1;
                 foreach (object item in rows)
                 {
-                    Dictionary<string, object> row = item as Dictionary<string, object>;
+                    Dict row = item as Dict;
                     if (row == null)
                     {
                         throw new CrmException("INVALID_PARAMETER", "each row must be a JSON object");
                     }
 
-                    string clientId = Convert.ToString(row.ContainsKey("id") ? row["id"] : null);
-                    string mode = Convert.ToString(row.ContainsKey("mode") ? row["mode"] : null);
+                    string clientId = Str(row, "id") ?? string.Empty;
                     string crmId;
                     Record target = null;
-                    if (mapping.TryGetValue(clientId ?? string.Empty, out crmId) && records.ContainsKey(crmId) && !records[crmId].Deleted)
+                    if (mapping.TryGetValue(clientId, out crmId) && records.ContainsKey(crmId) && !records[crmId].Deleted)
                     {
                         target = records[crmId];
                     }
 
-                    if (mode == "delete")
+                    if (Str(row, "mode") == "delete")
                     {
                         if (apply && target != null)
                         {
@@ -611,39 +561,42 @@ namespace CrmServer
 
                         if (apply)
                         {
-                            mapping.Remove(clientId ?? string.Empty);
+                            mapping.Remove(clientId);
                         }
 
                         continue;
                     }
 
-                    Module module = GetModule(Convert.ToString(row.ContainsKey("module") ? row["module"] : null));
-                    Dictionary<string, object> values = (row.ContainsKey("values") ? row["values"] : null) as Dictionary<string, object> ?? new Dictionary<string, object>();
-                    string duplicateOf = Convert.ToString(row.ContainsKey("crmid") ? row["crmid"] : null);
-                    if (target == null && !string.IsNullOrEmpty(duplicateOf) && records.ContainsKey(duplicateOf) && !records[duplicateOf].Deleted)
+                    Module module = GetModule(Str(row, "module"));
+                    Dict values = (row.ContainsKey("values") ? row["values"] : null) as Dict ?? new Dict();
+                    string duplicateOf = Str(row, "crmid");
+                    if (target == null && duplicateOf != null && records.ContainsKey(duplicateOf) && !records[duplicateOf].Deleted)
                     {
                         target = records[duplicateOf];
                     }
 
                     if (target == null)
                     {
-                        Record record = NewRecord(module, values, key, !apply);
+                        target = NewRecord(module, values, key, !apply);
                         if (apply)
                         {
-                            Remap(mapping, clientId, record.Id);
-                            created.Add(Map("id", clientId, "_id", record.Id, "modifiedtime", record.Values["modifiedtime"]));
+                            created.Add(Map("id", clientId, "_id", target.Id, "modifiedtime", target.Values["modifiedtime"]));
                         }
                     }
                     else
                     {
-                        Record changed = Merge(target, values, false);
+                        Dict changed = Merge(target, values, false);
                         if (apply)
                         {
-                            target.Values = changed.Values;
+                            target.Values = changed;
                             Touch(target, key);
-                            Remap(mapping, clientId, target.Id);
                             updated.Add(Map("id", clientId, "_id", target.Id, "modifiedtime", target.Values["modifiedtime"]));
                         }
+                    }
+
+                    if (apply)
+                    {
+                        Remap(mapping, clientId, target.Id);
                     }
                 }
             }
@@ -653,31 +606,27 @@ namespace CrmServer
 
         private static void Remap(Dictionary<string, string> mapping, string clientId, string crmId)
         {
-            foreach (string other in mapping.Where(m => m.Value == crmId).Select(m => m.Key).ToList())
-            {
-                mapping.Remove(other);
-            }
-
-            if (!string.IsNullOrEmpty(clientId))
+            mapping.Where(m => m.Value == crmId).Select(m => m.Key).ToList().ForEach(other => mapping.Remove(other));
+            if (clientId.Length > 0)
             {
                 mapping[clientId] = crmId;
             }
         }
 
         /// <summary>
-        /// Rows {clientid, mode, values:{serverid, ...}}: "create" maps, "update" keeps, anything
-        /// else drops the clientid's mapping.
+        /// Rows {clientid, mode, values:{serverid, ...}}: "create" maps clientid to serverid,
+        /// "update" keeps the mapping, "delete" or no mode drops it.
         /// </summary>
         private object SyncMap(string key, object[] rows)
         {
             Dictionary<string, string> mapping = SyncMapping(key);
             int mapped = 0, dropped = 0;
-            foreach (Dictionary<string, object> row in rows.OfType<Dictionary<string, object>>())
+            foreach (Dict row in rows.OfType<Dict>())
             {
-                string clientId = Convert.ToString(row.ContainsKey("clientid") ? row["clientid"] : null) ?? string.Empty;
-                string mode = Convert.ToString(row.ContainsKey("mode") ? row["mode"] : null);
-                Dictionary<string, object> values = (row.ContainsKey("values") ? row["values"] : null) as Dictionary<string, object>;
-                string serverId = values != null && values.ContainsKey("serverid") ? Convert.ToString(values["serverid"]) : null;
+                string clientId = Str(row, "clientid") ?? string.Empty;
+                string mode = Str(row, "mode");
+                Dict values = (row.ContainsKey("values") ? row["values"] : null) as Dict;
+                string serverId = values != null ? Str(values, "serverid") : null;
                 if (mode == "create" && !string.IsNullOrEmpty(serverId))
                 {
                     Remap(mapping, clientId, serverId);

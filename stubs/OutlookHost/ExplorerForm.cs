@@ -28,7 +28,8 @@ namespace OutlookHost
             Text = "Mailbox - " + app.Store.Path;
             Size = new Size(900, 560);
 
-            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 200 };
+            SplitContainer split = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1 };
+            Load += (s, e) => split.SplitterDistance = 200;
             tree.Dock = DockStyle.Fill;
             tree.HideSelection = false;
             list.Dock = DockStyle.Fill;

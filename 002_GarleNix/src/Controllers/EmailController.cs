@@ -109,7 +109,7 @@ namespace GarleNix.Controllers
                 }
 
                 olEmailItems = new List<OutlookEmaiModel>();
-                prgsBar = new ProgressStatus(ProgressBarStyle.Blocks, 0, emailItems.Count, 0);
+                prgsBar = new ProgressStatus(ProgressBarStyle.Blocks, 0, emailItems.Count);
                 prgsBar.Show();
 
 
@@ -260,7 +260,7 @@ namespace GarleNix.Controllers
         /// <param name="vtEmailModels"></param>
         public void createEmails(List<NorvivoEmailModel> vtEmailModels)
         {
-            ProgressStatus prgsBar = new ProgressStatus(ProgressBarStyle.Blocks, 0, vtEmailModels.Count, 0);
+            ProgressStatus prgsBar = new ProgressStatus(ProgressBarStyle.Blocks, 0, vtEmailModels.Count);
             prgsBar.Show();
             for (Int32 cntI = 0; cntI < vtEmailModels.Count; cntI++)
             {

@@ -67,7 +67,7 @@ namespace GarleNix.Forms
             Icon = olAddinUtils.getFormIconImage();
         }
 
-        public ProgressStatus(ProgressBarStyle progressBarStyle, int minimum, int maximum, int value)
+        public ProgressStatus(ProgressBarStyle progressBarStyle, int minimum, int maximum, int value = 0)
         {
             InitializeComponent();
 
