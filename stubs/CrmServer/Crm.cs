@@ -36,18 +36,12 @@ namespace CrmServer
         public bool Deleted;
     }
 
-    /// <summary>
-    /// Stand-in only. One instance serves every request, one at a time. Every change to a record
-    /// stamps it with the next value of a change counter; sync tokens are such stamps.
-    /// </summary>
+    // One instance serves every request, one at a time. Every change to a record stamps it with
+    // the next value of a change counter; sync tokens are such stamps.
     internal class Crm
     {
         private const int PageSize = 100;
-        private static readonly string[] operations =
-        {
-            "logout", "describe", "listtypes", "query", "retrieve", "create", "update", "revise",
-            "wsapp_register", "wsapp_deregister", "wsapp_get", "wsapp_put", "wsapp_map",
-        };
+        private static readonly string[] operations = { "describe", "listtypes", "query", "create", "update", "revise", "wsapp_register", "wsapp_deregister", "wsapp_get", "wsapp_put", "wsapp_map" };
 
         private static readonly string[] systemKeys = { "id", "modifiedtime", "_id", "_modifiedtime" };
         private readonly Dictionary<string, string[]> users = new Dictionary<string, string[]>();
@@ -74,14 +68,8 @@ namespace CrmServer
                 Module module = new Module { Name = (string)m["name"], Label = (string)m["label"], Prefix = (string)m["idPrefix"], Info = m };
                 foreach (object[] f in (object[])m["fields"])
                 {
-                    module.Fields.Add(new Field
-                    {
-                        Name = (string)f[0],
-                        Label = (string)f[1],
-                        Type = (string)f[2],
-                        Mandatory = f.Length > 3 && (bool)f[3],
-                        Default = f.Length > 4 ? (string)f[4] : string.Empty,
-                    });
+                    // [name, label, type, mandatory (false), default ("")]
+                    module.Fields.Add(new Field { Name = (string)f[0], Label = (string)f[1], Type = (string)f[2], Mandatory = f.Length > 3 && (bool)f[3], Default = f.Length > 4 ? (string)f[4] : string.Empty });
                 }
 
                 modules[module.Name] = module;
@@ -118,25 +106,19 @@ namespace CrmServer
                 throw new CrmException("UNKNOWN_OPERATION", "Unknown operation: " + operation);
             }
 
-            string session = form["sessionName"] ?? string.Empty;
-            if (!sessions.ContainsKey(session))
+            if (!sessions.ContainsKey(form["sessionName"] ?? string.Empty))
             {
                 throw new CrmException("INVALID_SESSIONID", "Session identifier provided is invalid.");
             }
 
             switch (operation)
             {
-                case "logout":
-                    sessions.Remove(session);
-                    return Map("message", "successfull");
                 case "describe":
                     return Describe(GetModule(form["elementType"]));
                 case "listtypes":
                     return ListTypes(form["fieldTypeList"]);
                 case "query":
                     return Query(form["query"] ?? string.Empty);
-                case "retrieve":
-                    return new Dict(Find(form["id"]).Values);
                 case "create":
                     return new Dict(NewRecord(GetModule(form["elementType"]), Element(form["element"]), null, false).Values);
                 case "update":
@@ -192,9 +174,7 @@ namespace CrmServer
             return Map("token", token, "serverTime", now, "expireTime", now + 300);
         }
 
-        /// <summary>
-        /// accessKey must be the lower-case hex MD5 of the last challenge token + the user's key.
-        /// </summary>
+        // accessKey = lower-case hex MD5 of the last challenge token + the user's access key.
         private object Login(string userName, string accessKey)
         {
             string token;
@@ -252,11 +232,8 @@ namespace CrmServer
             return Map("types", information.Keys.ToList(), "information", information);
         }
 
-        /// <summary>
-        /// SELECT * From Module [WHERE field LIKE 'pattern' [or|and field LIKE 'pattern']...] ;
-        /// '' is a quote inside a literal; LIKE ignores case, % and _ are its wildcards; "and"
-        /// binds tighter than "or". An empty WHERE matches every record.
-        /// </summary>
+        // SELECT * From M [WHERE f LIKE 'p' [or|and f LIKE 'p']...] ; with '' for a quote; LIKE
+        // ignores case, % and _ are wildcards, "and" binds tighter; an empty WHERE matches all.
         private object Query(string query)
         {
             Match match = Regex.Match(query, @"^\s*select\s+\*\s+from\s+(\w+)(?:\s+where\s+(.*?))?\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -324,10 +301,8 @@ namespace CrmServer
             return record;
         }
 
-        /// <summary>
-        /// Scalars are kept as strings (null as ""); Events attendees ({index: address} or a list)
-        /// as a list of {name, email}, dropped when empty; other objects and lists as given.
-        /// </summary>
+        // Scalars are kept as strings (null as ""); Events attendees ({index: address} or a list)
+        // as a list of {name, email}, dropped when empty; other objects and lists as given.
         private static void SetValues(Record record, Dict values)
         {
             foreach (KeyValuePair<string, object> pair in values.Where(p => !systemKeys.Contains(p.Key)))
@@ -367,16 +342,14 @@ namespace CrmServer
             }
         }
 
-        /// <summary>
-        /// For Events, a value under start_time / end_time fills date_start / due_date.
-        /// </summary>
+        // A value under start_time / end_time (as the add-in sends them) fills date_start / due_date.
         private static void CheckMandatory(Module module, Dict values)
         {
             List<string> missing = new List<string>();
             foreach (Field field in module.Fields.Where(f => f.Mandatory))
             {
                 bool empty = IsEmpty(values, field.Name);
-                if (empty && module.Name == "Events" && (field.Name == "date_start" || field.Name == "due_date"))
+                if (empty && (field.Name == "date_start" || field.Name == "due_date"))
                 {
                     empty = IsEmpty(values, field.Name == "date_start" ? "start_time" : "end_time");
                 }
@@ -406,10 +379,8 @@ namespace CrmServer
             record.Values["modifiedtime"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
-        /// <summary>
-        /// Defaults, then the given values, then the autogenerated numbers (default + number);
-        /// stored unless dryRun. Throws when a mandatory field stays empty.
-        /// </summary>
+        // Defaults, the given values, autogenerated numbers (default + number); stored unless
+        // dryRun. Throws when a mandatory field stays empty.
         private Record NewRecord(Module module, Dict values, string byKey, bool dryRun)
         {
             Record record = new Record { Module = module };
@@ -430,10 +401,8 @@ namespace CrmServer
             return record;
         }
 
-        /// <summary>
-        /// The record's new values without storing them: replace = fields left out take their
-        /// default (id and autogenerated numbers stay), else only the given fields change.
-        /// </summary>
+        // The record's new values, not stored: replace = fields left out take their default (id
+        // and autogenerated numbers stay), else only the given fields change.
         private static Dict Merge(Record record, Dict values, bool replace)
         {
             Record changed = new Record { Module = record.Module, Values = new Dict(record.Values) };
@@ -464,18 +433,15 @@ namespace CrmServer
             return mapping.Where(m => m.Value == crmId).Select(m => m.Key).FirstOrDefault();
         }
 
-        /// <summary>
-        /// Changes of the module after token, oldest first, at most one page, leaving out those
-        /// this key put itself. lastModifiedTime is the last stamp of a full page (more = true),
-        /// else the current counter.
-        /// </summary>
+        // Changes of the module after token, oldest first, one page, without those this key put.
+        // lastModifiedTime: the last stamp of a full page (more = true), else the counter.
         private object SyncGet(string key, Module module, string tokenText)
         {
             Dictionary<string, string> mapping = SyncMapping(key);
             long token;
             long.TryParse(tokenText, NumberStyles.Integer, CultureInfo.InvariantCulture, out token);
             List<object> created = new List<object>(), updated = new List<object>(), deleted = new List<object>();
-            long last = Math.Max(token, counter);
+            long last = token;
             bool more = false;
             int count = 0;
             foreach (Record record in records.Values.Where(r => r.Module == module && r.Stamp > token && r.ByKey != key).OrderBy(r => r.Stamp))
@@ -523,10 +489,8 @@ namespace CrmServer
             return Map("created", created, "updated", updated, "deleted", deleted, "lastModifiedTime", last, "more", more);
         }
 
-        /// <summary>
-        /// Rows {id, module, mode, values, crmid?}. A first pass checks every row, so a bad row
-        /// changes nothing; the second applies them.
-        /// </summary>
+        // Rows {id, module, mode, values, crmid?}. Pass 0 checks every row (a bad row changes
+        // nothing), pass 1 applies them.
         private object SyncPut(string key, object[] rows)
         {
             Dictionary<string, string> mapping = SyncMapping(key);
@@ -552,16 +516,11 @@ namespace CrmServer
 
                     if (Str(row, "mode") == "delete")
                     {
-                        if (apply && target != null)
+                        if (apply && mapping.Remove(clientId) && target != null)
                         {
                             target.Deleted = true;
                             Touch(target, key);
                             deleted.Add(clientId);
-                        }
-
-                        if (apply)
-                        {
-                            mapping.Remove(clientId);
                         }
 
                         continue;
@@ -613,10 +572,8 @@ namespace CrmServer
             }
         }
 
-        /// <summary>
-        /// Rows {clientid, mode, values:{serverid, ...}}: "create" maps clientid to serverid,
-        /// "update" keeps the mapping, "delete" or no mode drops it.
-        /// </summary>
+        // Rows {clientid, mode, values:{serverid, ...}}: "create" maps clientid to serverid,
+        // "update" keeps the mapping, "delete" or no mode drops it.
         private object SyncMap(string key, object[] rows)
         {
             Dictionary<string, string> mapping = SyncMapping(key);

@@ -1,86 +1,78 @@
 // A plain stand-in for Outlook (not the real thing): the enumerations the add-in uses.
-namespace Microsoft.Office.Interop.Outlook
+namespace Microsoft.Office.Interop.Outlook;
+
+public enum OlItemType
 {
-    public enum OlItemType
-    {
-        olMailItem = 0,
-        olAppointmentItem = 1,
-        olContactItem = 2,
-        olTaskItem = 3
-    }
+    olMailItem = 0,
+    olAppointmentItem = 1,
+    olContactItem = 2,
+    olTaskItem = 3
+}
 
-    public enum OlDefaultFolders
-    {
-        olFolderDeletedItems = 3,
-        olFolderSentMail = 5,
-        olFolderInbox = 6,
-        olFolderCalendar = 9,
-        olFolderContacts = 10,
-        olFolderTasks = 13
-    }
+public enum OlDefaultFolders
+{
+    olFolderDeletedItems = 3,
+    olFolderSentMail = 5,
+    olFolderInbox = 6,
+    olFolderCalendar = 9,
+    olFolderContacts = 10,
+    olFolderTasks = 13
+}
 
-    public enum OlImportance
-    {
-        olImportanceLow = 0,
-        olImportanceNormal = 1,
-        olImportanceHigh = 2
-    }
+public enum OlImportance
+{
+    olImportanceLow = 0,
+    olImportanceNormal = 1,
+    olImportanceHigh = 2
+}
 
-    public enum OlSensitivity
-    {
-        olNormal = 0,
-        olPersonal = 1,
-        olPrivate = 2,
-        olConfidential = 3
-    }
+public enum OlSensitivity
+{
+    olNormal = 0,
+    olPersonal = 1,
+    olPrivate = 2,
+    olConfidential = 3
+}
 
-    public enum OlMeetingStatus
-    {
-        olNonMeeting = 0,
-        olMeeting = 1,
-        olMeetingReceived = 3,
-        olMeetingCanceled = 5,
-        olMeetingReceivedAndCanceled = 7
-    }
+public enum OlMeetingStatus
+{
+    olNonMeeting = 0,
+    olMeeting = 1,
+    olMeetingReceived = 3,
+    olMeetingCanceled = 5,
+    olMeetingReceivedAndCanceled = 7
+}
 
-    public enum OlRecurrenceState
-    {
-        olApptNotRecurring = 0,
-        olApptMaster = 1,
-        olApptOccurrence = 2,
-        olApptException = 3
-    }
+public enum OlRecurrenceState
+{
+    olApptNotRecurring = 0,
+    olApptMaster = 1,
+    olApptOccurrence = 2,
+    olApptException = 3
+}
 
-    public enum OlUserPropertyType
-    {
-        olOutlookInternal = 0,
-        olText = 1,
-        olNumber = 3,
-        olDateTime = 5,
-        olYesNo = 6,
-        olDuration = 7,
-        olKeywords = 11,
-        olPercent = 12,
-        olCurrency = 14,
-        olFormula = 18,
-        olCombination = 19,
-        olInteger = 20
-    }
+public enum OlUserPropertyType
+{
+    olText = 1,
+    olNumber = 3,
+    olDateTime = 5,
+    olYesNo = 6,
+    olInteger = 20
+}
 
-    public enum OlTaskStatus
-    {
-        olTaskNotStarted = 0,
-        olTaskInProgress = 1,
-        olTaskComplete = 2,
-        olTaskWaiting = 3,
-        olTaskDeferred = 4
-    }
+public enum OlTaskStatus
+{
+    olTaskNotStarted = 0,
+    olTaskInProgress = 1,
+    olTaskComplete = 2,
+    olTaskWaiting = 3,
+    olTaskDeferred = 4
+}
 
-    public enum OlMailRecipientType
-    {
-        olOriginator = 0,
-        olTo = 1,
-        olCC = 2,
-        olBCC = 3
-    }
+public enum OlMailRecipientType
+{
+    olOriginator = 0,
+    olTo = 1,
+    olCC = 2,
+    olBCC = 3
 }

@@ -1,336 +1,127 @@
 // A plain stand-in for Outlook (not the real thing): mail, contact, appointment and task items.
 using System;
-using System.Collections.Generic;
+using System.Linq;
 
-namespace Microsoft.Office.Interop.Outlook
+namespace Microsoft.Office.Interop.Outlook;
+
+public class MailItem : OutlookItem
 {
-    public class MailItem : OutlookItem
+    public string SenderEmailAddress { get => S(); set => Set(value); }
+    public string SenderName { get => Has("SenderName") ? S() : SenderEmailAddress; set => Set(value); }
+    public string To { get => S(); set => Set(value); }
+    public string CC { get => S(); set => Set(value); }
+    public DateTime ReceivedTime { get => D(CreationTime); set => Set(value); }
+    public DateTime SentOn { get => D(ReceivedTime); set => Set(value); }
+    public Recipients Recipients => new Recipients(this);
+    public Attachments Attachments => new Attachments(this);
+}
+
+public class ContactItem : OutlookItem
+{
+    public string FirstName { get => S(); set => Set(value); }
+    public string LastName { get => S(); set => Set(value); }
+
+    // First and last name; setting it splits it at the last space.
+    public string FullName
     {
-        public string SenderEmailAddress
+        get => (FirstName + " " + LastName).Trim();
+        set
         {
-            get { return S("SenderEmailAddress"); }
-            set { Set("SenderEmailAddress", value); }
-        }
-
-        public string SenderName
-        {
-            get { return Has("SenderName") ? S("SenderName") : SenderEmailAddress; }
-            set { Set("SenderName", value); }
-        }
-
-        public string To
-        {
-            get { return S("To"); }
-            set { Set("To", value); }
-        }
-
-        public string CC
-        {
-            get { return S("CC"); }
-            set { Set("CC", value); }
-        }
-
-        public DateTime ReceivedTime
-        {
-            get { return D("ReceivedTime", CreationTime); }
-            set { Set("ReceivedTime", value); }
-        }
-
-        public DateTime SentOn
-        {
-            get { return D("SentOn", ReceivedTime); }
-            set { Set("SentOn", value); }
-        }
-
-        public Recipients Recipients
-        {
-            get { return new Recipients(this); }
-        }
-
-        public Attachments Attachments
-        {
-            get { return new Attachments(this); }
+            string name = (value ?? "").Trim();
+            int space = name.LastIndexOf(' ');
+            FirstName = space < 0 ? name : name.Substring(0, space).Trim();
+            LastName = space < 0 ? "" : name.Substring(space + 1);
         }
     }
 
-    public class ContactItem : OutlookItem
+    public string Email1Address { get => S(); set => Set(value); }
+    public string Email2Address { get => S(); set => Set(value); }
+    public string BusinessTelephoneNumber { get => S(); set => Set(value); }
+    public string MobileTelephoneNumber { get => S(); set => Set(value); }
+    public string HomeTelephoneNumber { get => S(); set => Set(value); }
+    public string JobTitle { get => S(); set => Set(value); }
+    public string Department { get => S(); set => Set(value); }
+    public string CompanyName { get => S(); set => Set(value); }
+    public string MailingAddressStreet { get => S(); set => Set(value); }
+    public string MailingAddressCity { get => S(); set => Set(value); }
+    public string MailingAddressState { get => S(); set => Set(value); }
+    public string MailingAddressPostalCode { get => S(); set => Set(value); }
+    public string MailingAddressCountry { get => S(); set => Set(value); }
+
+    // 4501-01-01 means none, as in Outlook.
+    public DateTime Birthday { get => D(None); set => Set(value); }
+}
+
+public class AppointmentItem : OutlookItem
+{
+    public string Location { get => S(); set => Set(value); }
+    public DateTime Start { get => D(DefaultStart()); set => Set(value); }
+    public DateTime End { get => D(Start.AddMinutes(30)); set => Set(value); }
+
+    // Start in UTC; a value set is taken as UTC whatever its Kind (as over COM) and moves Start.
+    public DateTime StartUTC
     {
-        public string FirstName
-        {
-            get { return S("FirstName"); }
-            set { Set("FirstName", value); }
-        }
+        get => Start.ToUniversalTime();
+        set => Start = DateTime.SpecifyKind(value, DateTimeKind.Utc).ToLocalTime();
+    }
 
-        public string LastName
-        {
-            get { return S("LastName"); }
-            set { Set("LastName", value); }
-        }
+    public DateTime EndUTC
+    {
+        get => End.ToUniversalTime();
+        set => End = DateTime.SpecifyKind(value, DateTimeKind.Utc).ToLocalTime();
+    }
 
-        /// <summary>First and last name; setting it splits it at the last space.</summary>
-        public string FullName
+    public int Duration => (int)(End - Start).TotalMinutes;
+    public OlMeetingStatus MeetingStatus { get => E(OlMeetingStatus.olNonMeeting); set => Set(value); }
+    public int ReminderMinutesBeforeStart { get => I(15); set => Set(value); }
+    public bool ReminderSet { get => B(true); set => Set(value); }
+    public Recipients Recipients => new Recipients(this);
+
+    // The recipients' addresses, "; "-joined.
+    public string RequiredAttendees => string.Join("; ", RecipientList.Where(r => r.Address.Length > 0).Select(r => r.Address));
+
+    public OlRecurrenceState RecurrenceState => OlRecurrenceState.olApptNotRecurring;
+
+    private static DateTime DefaultStart()
+    {
+        DateTime now = DateTime.Now;
+        return new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute >= 30 ? 30 : 0, 0, DateTimeKind.Local).AddMinutes(30);
+    }
+}
+
+public class TaskItem : OutlookItem
+{
+    // 4501-01-01 means none, as in Outlook.
+    public DateTime StartDate { get => D(None); set => Set(value); }
+    public DateTime DueDate { get => D(None); set => Set(value); }
+
+    // Setting olTaskComplete also makes PercentComplete 100.
+    public OlTaskStatus Status
+    {
+        get => E(OlTaskStatus.olTaskNotStarted);
+        set
         {
-            get
+            Set(value);
+            if (value == OlTaskStatus.olTaskComplete)
             {
-                return (FirstName + " " + LastName).Trim();
+                Set(100, "PercentComplete");
             }
-            set
-            {
-                string name = (value ?? "").Trim();
-                int space = name.LastIndexOf(' ');
-                FirstName = space < 0 ? name : name.Substring(0, space).Trim();
-                LastName = space < 0 ? "" : name.Substring(space + 1);
-            }
-        }
-
-        public string Email1Address
-        {
-            get { return S("Email1Address"); }
-            set { Set("Email1Address", value); }
-        }
-
-        public string Email2Address
-        {
-            get { return S("Email2Address"); }
-            set { Set("Email2Address", value); }
-        }
-
-        public string BusinessTelephoneNumber
-        {
-            get { return S("BusinessTelephoneNumber"); }
-            set { Set("BusinessTelephoneNumber", value); }
-        }
-
-        public string MobileTelephoneNumber
-        {
-            get { return S("MobileTelephoneNumber"); }
-            set { Set("MobileTelephoneNumber", value); }
-        }
-
-        public string HomeTelephoneNumber
-        {
-            get { return S("HomeTelephoneNumber"); }
-            set { Set("HomeTelephoneNumber", value); }
-        }
-
-        public string JobTitle
-        {
-            get { return S("JobTitle"); }
-            set { Set("JobTitle", value); }
-        }
-
-        public string Department
-        {
-            get { return S("Department"); }
-            set { Set("Department", value); }
-        }
-
-        public string CompanyName
-        {
-            get { return S("CompanyName"); }
-            set { Set("CompanyName", value); }
-        }
-
-        public string MailingAddressStreet
-        {
-            get { return S("MailingAddressStreet"); }
-            set { Set("MailingAddressStreet", value); }
-        }
-
-        public string MailingAddressCity
-        {
-            get { return S("MailingAddressCity"); }
-            set { Set("MailingAddressCity", value); }
-        }
-
-        public string MailingAddressState
-        {
-            get { return S("MailingAddressState"); }
-            set { Set("MailingAddressState", value); }
-        }
-
-        public string MailingAddressPostalCode
-        {
-            get { return S("MailingAddressPostalCode"); }
-            set { Set("MailingAddressPostalCode", value); }
-        }
-
-        public string MailingAddressCountry
-        {
-            get { return S("MailingAddressCountry"); }
-            set { Set("MailingAddressCountry", value); }
-        }
-
-        /// <summary>4501-01-01 means none, as in Outlook.</summary>
-        public DateTime Birthday
-        {
-            get { return D("Birthday", None); }
-            set { Set("Birthday", value); }
         }
     }
 
-    public class AppointmentItem : OutlookItem
+    public bool Complete
     {
-        public string Location
+        get => Status == OlTaskStatus.olTaskComplete;
+        set
         {
-            get { return S("Location"); }
-            set { Set("Location", value); }
-        }
-
-        public DateTime Start
-        {
-            get { return D("Start", DefaultStart()); }
-            set { Set("Start", value); }
-        }
-
-        public DateTime End
-        {
-            get { return D("End", Start.AddMinutes(30)); }
-            set { Set("End", value); }
-        }
-
-        /// <summary>Start in UTC; setting it treats the value as UTC (whatever its Kind) and moves Start.</summary>
-        public DateTime StartUTC
-        {
-            get { return Start.ToUniversalTime(); }
-            set { Start = DateTime.SpecifyKind(value, DateTimeKind.Utc).ToLocalTime(); }
-        }
-
-        public DateTime EndUTC
-        {
-            get { return End.ToUniversalTime(); }
-            set { End = DateTime.SpecifyKind(value, DateTimeKind.Utc).ToLocalTime(); }
-        }
-
-        /// <summary>Whole minutes between Start and End.</summary>
-        public int Duration
-        {
-            get { return (int)(End - Start).TotalMinutes; }
-        }
-
-        public bool AllDayEvent
-        {
-            get { return B("AllDayEvent", false); }
-            set { Set("AllDayEvent", value); }
-        }
-
-        public OlMeetingStatus MeetingStatus
-        {
-            get { return E("MeetingStatus", OlMeetingStatus.olNonMeeting); }
-            set { Set("MeetingStatus", value); }
-        }
-
-        public int ReminderMinutesBeforeStart
-        {
-            get { return I("ReminderMinutesBeforeStart", 15); }
-            set { Set("ReminderMinutesBeforeStart", value); }
-        }
-
-        public bool ReminderSet
-        {
-            get { return B("ReminderSet", true); }
-            set { Set("ReminderSet", value); }
-        }
-
-        public Recipients Recipients
-        {
-            get { return new Recipients(this); }
-        }
-
-        /// <summary>The addresses of the recipients, "; "-joined.</summary>
-        public string RequiredAttendees
-        {
-            get
+            if (value || Complete)
             {
-                List<string> addresses = new List<string>();
-                foreach (Recipient r in RecipientList)
-                {
-                    if (r.Address.Length > 0)
-                    {
-                        addresses.Add(r.Address);
-                    }
-                }
-                return string.Join("; ", addresses);
+                Status = value ? OlTaskStatus.olTaskComplete : OlTaskStatus.olTaskInProgress;
             }
-        }
-
-        public OlRecurrenceState RecurrenceState
-        {
-            get { return OlRecurrenceState.olApptNotRecurring; }
-        }
-
-        private DateTime DefaultStart()
-        {
-            DateTime now = DateTime.Now;
-            DateTime start = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute >= 30 ? 30 : 0, 0, DateTimeKind.Local);
-            return start.AddMinutes(30);
         }
     }
 
-    public class TaskItem : OutlookItem
-    {
-        /// <summary>4501-01-01 means none, as in Outlook.</summary>
-        public DateTime StartDate
-        {
-            get { return D("StartDate", None); }
-            set { Set("StartDate", value); }
-        }
-
-        public DateTime DueDate
-        {
-            get { return D("DueDate", None); }
-            set { Set("DueDate", value); }
-        }
-
-        /// <summary>Setting olTaskComplete also makes PercentComplete 100.</summary>
-        public OlTaskStatus Status
-        {
-            get
-            {
-                return E("Status", OlTaskStatus.olTaskNotStarted);
-            }
-            set
-            {
-                Set("Status", value);
-                if (value == OlTaskStatus.olTaskComplete)
-                {
-                    Set("PercentComplete", 100);
-                }
-            }
-        }
-
-        public bool Complete
-        {
-            get { return Status == OlTaskStatus.olTaskComplete; }
-            set
-            {
-                if (value)
-                {
-                    Status = OlTaskStatus.olTaskComplete;
-                }
-                else if (Status == OlTaskStatus.olTaskComplete)
-                {
-                    Status = OlTaskStatus.olTaskInProgress;
-                }
-            }
-        }
-
-        public int PercentComplete
-        {
-            get { return I("PercentComplete", 0); }
-            set { Set("PercentComplete", value); }
-        }
-
-        public bool ReminderSet
-        {
-            get { return B("ReminderSet", false); }
-            set { Set("ReminderSet", value); }
-        }
-
-        public DateTime ReminderTime
-        {
-            get { return D("ReminderTime", None); }
-            set { Set("ReminderTime", value); }
-        }
-    }
+    public int PercentComplete { get => I(0); set => Set(value); }
+    public bool ReminderSet { get => B(false); set => Set(value); }
+    public DateTime ReminderTime { get => D(None); set => Set(value); }
 }

@@ -106,14 +106,14 @@ namespace GarleNix.Tests
             formHandlers[formTypeName] = handler;
         }
 
-        public CommandBarButton MenuButton(string tag)
+        public CommandBarControl MenuButton(string tag)
         {
-            return (CommandBarButton)Outlook.ActiveExplorer().CommandBars.FindControl(Type.Missing, Type.Missing, tag, Type.Missing);
+            return Outlook.ActiveExplorer().CommandBars.FindControl(Type.Missing, Type.Missing, tag, Type.Missing);
         }
 
         public void Click(string tag)
         {
-            MenuButton(tag).Execute();
+            ((CommandBarButton)MenuButton(tag)).Execute();
         }
 
         /// <summary>
@@ -167,14 +167,16 @@ namespace GarleNix.Tests
                 {
                     Action<Form> handler = formHandlers[typeName];
                     formHandlers.Remove(typeName);
-                    handler(form);
+                    // Posted, so the timer goes on ticking for the dialogs the handler opens.
+                    form.BeginInvoke(handler, form);
                 }
             }
         }
 
         private static DialogResult defaultAnswer(Form messageBox)
         {
-            return messageBox.AcceptButton != null ? messageBox.AcceptButton.DialogResult : DialogResult.OK;
+            object buttons = messageBox.GetType().GetField("msgbox_buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(messageBox);
+            return (MessageBoxButtons)buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK;
         }
 
         /// <summary>

@@ -193,14 +193,15 @@ namespace GarleNix.Forms
             {
                 //Formatting event status
                 model.setWsValues();
-                string key = "eventstatus";
-                // The value is lowercased, so the comparison ignores case. A status that matches
-                // none of the three falls through and returns the raw property value.
-                if (model.NorvivoWsValues[key].ToString().ToLower() == "held")
+                // setWsValues puts the status under "values". It is lowercased, so the comparison
+                // ignores case. A status that matches none of the three falls through and returns
+                // the raw property value.
+                string status = ((Hashtable)model.NorvivoWsValues["values"])["eventstatus"].ToString().ToLower();
+                if (status == "held")
                     return LanguageTranslator.getTranslatedString("LBL_HELD");
-                else if (model.NorvivoWsValues[key].ToString().ToLower() == "planned")
+                else if (status == "planned")
                     return LanguageTranslator.getTranslatedString("LBL_PLANNED");
-                else if (model.NorvivoWsValues[key].ToString().ToLower() == "not held")
+                else if (status == "not held")
                     return LanguageTranslator.getTranslatedString("LBL_NOT_HELD");
             }
             else if (type.Equals((OlSensitivity.olNormal).GetType()))

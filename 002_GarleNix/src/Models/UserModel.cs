@@ -121,14 +121,9 @@ namespace GarleNix.Models
         {
             if (UserId == 0)
             {
+                olAddinUtils.executeNonQuery("INSERT INTO norvivo_outlook_users (vtusername, vturl) SELECT @p0, @p1 WHERE NOT EXISTS (SELECT 1 FROM norvivo_outlook_users WHERE vtusername = @p0 AND vturl = @p1)", VtUserName, VtUrl);
                 ArrayList rows = olAddinUtils.executeQuery("SELECT userid FROM norvivo_outlook_users WHERE vtusername = @p0 AND vturl = @p1", VtUserName, VtUrl);
-                if (rows.Count > 0)
-                    UserId = Convert.ToInt32(((Hashtable)rows[0])["userid"]);
-                else
-                {
-                    olAddinUtils.executeNonQuery("INSERT INTO norvivo_outlook_users (vtusername, vturl) VALUES (@p0, @p1)", VtUserName, VtUrl);
-                    UserId = Convert.ToInt32(((Hashtable)olAddinUtils.executeQuery("SELECT last_insert_rowid() AS userid")[0])["userid"]);
-                }
+                UserId = Convert.ToInt32(((Hashtable)rows[0])["userid"]);
             }
             olAddinUtils.executeNonQuery("UPDATE norvivo_outlook_users SET vtaccesskey = @p0, rememberenabled = @p1, autologin = @p2 WHERE userid = @p3",
                 RememberEnabled ? VtAccessKey : "", RememberEnabled ? 1 : 0, AutoLogin ? 1 : 0, UserId);

@@ -69,28 +69,19 @@ namespace GarleNix.VtWsClient
             {
                 sb.Append("null");
             }
-            else if (value is string || value is char || value is Guid)
+            else if (value is string)
             {
-                EncodeString(value.ToString(), sb);
+                EncodeString((string)value, sb);
             }
             else if (value is bool)
             {
                 sb.Append((bool)value ? "true" : "false");
             }
-            else if (value is DateTime)
-            {
-                EncodeString(((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), sb);
-            }
-            else if (value is Enum)
-            {
-                EncodeString(value.ToString(), sb);
-            }
             else if (value is double || value is float)
             {
-                double d = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                sb.Append(double.IsNaN(d) || double.IsInfinity(d) ? "null" : d.ToString("R", CultureInfo.InvariantCulture));
+                sb.Append(System.Convert.ToDouble(value).ToString("R", CultureInfo.InvariantCulture));
             }
-            else if (value is IConvertible && value.GetType().IsPrimitive || value is decimal)
+            else if (value is decimal || value is IConvertible && value.GetType().IsPrimitive && !(value is char))
             {
                 sb.Append(((IConvertible)value).ToString(CultureInfo.InvariantCulture));
             }
@@ -141,26 +132,13 @@ namespace GarleNix.VtWsClient
             sb.Append('"');
             foreach (char c in s)
             {
-                switch (c)
+                if (c < ' ' || c == '"' || c == '\\' || c == '\u2028' || c == '\u2029')
                 {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    case '\b': sb.Append("\\b"); break;
-                    case '\f': sb.Append("\\f"); break;
-                    default:
-                        if (c < ' ' || c == '<' || c == '>' || c == '&' || c == '\'' || c == '\u2028' || c == '\u2029')
-                        {
-                            sb.Append("\\u").Append(((int)c).ToString("x4"));
-                        }
-                        else
-                        {
-                            sb.Append(c);
-                        }
-
-                        break;
+                    sb.Append("\\u").Append(((int)c).ToString("x4"));
+                }
+                else
+                {
+                    sb.Append(c);
                 }
             }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -40,24 +39,15 @@ namespace GarleNix.VtWsClient
             get { return userId; }
         }
 
-        public string SessionName
-        {
-            get { return sessionName; }
-        }
-
+        /// <summary>
+        /// getchallenge, then login with the lower-case hex MD5 of token + access key.
+        /// </summary>
         public bool DoLogin(string userName, string accessKey)
         {
-            NameValueCollection challengeData = new NameValueCollection();
-            challengeData["operation"] = "getchallenge";
-            challengeData["username"] = userName;
-            Hashtable challenge = (Hashtable)Send(challengeData, "GET");
+            sessionName = null;
+            Hashtable challenge = (Hashtable)Send("getchallenge", Data("username", userName), "GET");
             string token = Convert.ToString(challenge["token"]);
-
-            NameValueCollection loginData = new NameValueCollection();
-            loginData["operation"] = "login";
-            loginData["username"] = userName;
-            loginData["accessKey"] = Md5Hex(token + accessKey);
-            Hashtable login = (Hashtable)Send(loginData, "POST");
+            Hashtable login = (Hashtable)Send("login", Data("username", userName, "accessKey", Md5Hex(token + accessKey)), "POST");
 
             sessionName = Convert.ToString(login["sessionName"]);
             userId = Convert.ToString(login["userId"]);
@@ -67,61 +57,52 @@ namespace GarleNix.VtWsClient
 
         public Hashtable DoCreate(string module, Hashtable element)
         {
-            Dictionary<string, string> data = new Dictionary<string, string>();
-            data["elementType"] = module;
-            data["element"] = ToJSONString(element);
-            return (Hashtable)DoInvoke("create", data, "POST");
+            return (Hashtable)DoInvoke("create", Data("elementType", module, "element", ToJSONString(element)), "POST");
         }
 
         public Hashtable DoUpdate(Hashtable element)
         {
-            Dictionary<string, string> data = new Dictionary<string, string>();
-            data["element"] = ToJSONString(element);
-            return (Hashtable)DoInvoke("update", data, "POST");
+            return (Hashtable)DoInvoke("update", Data("element", ToJSONString(element)), "POST");
         }
 
         public Hashtable DoRevise(Hashtable element)
         {
-            Dictionary<string, string> data = new Dictionary<string, string>();
-            data["element"] = ToJSONString(element);
-            return (Hashtable)DoInvoke("revise", data, "POST");
+            return (Hashtable)DoInvoke("revise", Data("element", ToJSONString(element)), "POST");
         }
 
         public ArrayList DoQuery(string query)
         {
-            Dictionary<string, string> data = new Dictionary<string, string>();
-            data["query"] = query;
-            return (ArrayList)DoInvoke("query", data, "GET");
+            return (ArrayList)DoInvoke("query", Data("query", query), "GET");
         }
 
         public Hashtable DoDescribe(string module)
         {
-            Dictionary<string, string> data = new Dictionary<string, string>();
-            data["elementType"] = module;
-            return (Hashtable)DoInvoke("describe", data, "GET");
+            return (Hashtable)DoInvoke("describe", Data("elementType", module), "GET");
         }
 
         public Hashtable DoListTypes(ArrayList fieldTypeList)
         {
-            Dictionary<string, string> data = new Dictionary<string, string>();
-            data["fieldTypeList"] = ToJSONString(fieldTypeList ?? new ArrayList());
-            return (Hashtable)DoInvoke("listtypes", data, "GET");
+            return (Hashtable)DoInvoke("listtypes", Data("fieldTypeList", ToJSONString(fieldTypeList ?? new ArrayList())), "GET");
         }
 
-        public object DoInvoke(string operation, Dictionary<string, string> postData, string method)
+        private static Dictionary<string, string> Data(params string[] pairs)
         {
-            NameValueCollection data = new NameValueCollection();
-            data["operation"] = operation;
-            data["sessionName"] = sessionName ?? string.Empty;
-            if (postData != null)
+            Dictionary<string, string> data = new Dictionary<string, string>();
+            for (int i = 0; i + 1 < pairs.Length; i += 2)
             {
-                foreach (KeyValuePair<string, string> pair in postData)
-                {
-                    data[pair.Key] = pair.Value ?? string.Empty;
-                }
+                data[pairs[i]] = pairs[i + 1];
             }
 
-            return Send(data, method);
+            return data;
+        }
+
+        /// <summary>
+        /// Sends the operation with sessionName and postData (null values as empty) by GET or
+        /// POST and returns the answer's result.
+        /// </summary>
+        public object DoInvoke(string operation, Dictionary<string, string> postData, string method)
+        {
+            return Send(operation, postData ?? new Dictionary<string, string>(), method);
         }
 
         public string ToJSONString(object value)
@@ -129,19 +110,18 @@ namespace GarleNix.VtWsClient
             return JSON.JsonEncode(value);
         }
 
-        private object Send(NameValueCollection data, string method)
+        private object Send(string operation, Dictionary<string, string> data, string method)
         {
-            StringBuilder form = new StringBuilder();
-            foreach (string key in data.AllKeys)
+            StringBuilder form = new StringBuilder("operation=" + HttpUtility.UrlEncode(operation, Encoding.UTF8));
+            if (sessionName != null)
             {
-                if (form.Length > 0)
-                {
-                    form.Append('&');
-                }
+                form.Append("&sessionName=" + HttpUtility.UrlEncode(sessionName, Encoding.UTF8));
+            }
 
-                form.Append(HttpUtility.UrlEncode(key, Encoding.UTF8));
-                form.Append('=');
-                form.Append(HttpUtility.UrlEncode(data[key] ?? string.Empty, Encoding.UTF8));
+            foreach (KeyValuePair<string, string> pair in data)
+            {
+                form.Append('&').Append(HttpUtility.UrlEncode(pair.Key, Encoding.UTF8));
+                form.Append('=').Append(HttpUtility.UrlEncode(pair.Value ?? string.Empty, Encoding.UTF8));
             }
 
             string answer;
