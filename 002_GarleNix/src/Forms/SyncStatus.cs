@@ -43,17 +43,15 @@ namespace GarleNix.Forms
             try
             {
                 syncModel.putSyncRecords(acceptNorvivo.Checked, acceptOutlook.Checked, acceptBoth.Checked);
+                // A sync the user stopped in a progress window is not reported as done.
+                if (!syncModel.StopSync)
+                    Utils.showSucessDialog("SYNC_STATUS_SUCCESS", LanguageTranslator.getTranslatedString("SUCCESS_CAPTION"));
             }
             catch (Exception exception)
             {
-                this.Close();
                 Utils.showErrorDialog(exception.Message);
-                return;
             }
             this.Close();
-            // A sync the user stopped in a progress window is not reported as done.
-            if (!syncModel.StopSync)
-                Utils.showSucessDialog("SYNC_STATUS_SUCCESS", LanguageTranslator.getTranslatedString("SUCCESS_CAPTION"));
         }
 
         private void cancelButton_Click(object sender, EventArgs e)
