@@ -193,15 +193,16 @@ namespace GarleNix.Forms
             {
                 //Formatting event status
                 model.setWsValues();
-                // setWsValues puts the status under "values". It is lowercased, so the comparison
-                // ignores case. A status that matches none of the three falls through and returns
-                // the raw property value.
-                string status = ((Hashtable)model.NorvivoWsValues["values"])["eventstatus"].ToString().ToLower();
-                if (status == "held")
+                string key = "eventstatus";
+                // setWsValues puts the status under "values".
+                Hashtable values = (Hashtable)model.NorvivoWsValues["values"];
+                // The value is lowercased, so the comparison ignores case. A status that matches
+                // none of the three falls through and returns the raw property value.
+                if (values[key].ToString().ToLower() == "held")
                     return LanguageTranslator.getTranslatedString("LBL_HELD");
-                else if (status == "planned")
+                else if (values[key].ToString().ToLower() == "planned")
                     return LanguageTranslator.getTranslatedString("LBL_PLANNED");
-                else if (status == "not held")
+                else if (values[key].ToString().ToLower() == "not held")
                     return LanguageTranslator.getTranslatedString("LBL_NOT_HELD");
             }
             else if (type.Equals((OlSensitivity.olNormal).GetType()))
