@@ -23,15 +23,7 @@ namespace GarleNix.VtWsClient
 
         public WSClient(string url)
         {
-            string baseUrl = (url ?? string.Empty).Trim();
-            if (baseUrl.EndsWith("webservice.php", StringComparison.OrdinalIgnoreCase))
-            {
-                serviceUrl = baseUrl;
-            }
-            else
-            {
-                serviceUrl = baseUrl.TrimEnd('/') + "/webservice.php";
-            }
+            serviceUrl = (url ?? string.Empty).Trim().TrimEnd('/') + "/webservice.php";
         }
 
         public string UserId
@@ -51,7 +43,7 @@ namespace GarleNix.VtWsClient
 
             sessionName = Convert.ToString(login["sessionName"]);
             userId = Convert.ToString(login["userId"]);
-            norvivoVersion = Convert.ToString(login["norvivoVersion"] ?? login["version"]);
+            norvivoVersion = Convert.ToString(login["norvivoVersion"]);
             return sessionName.Length > 0;
         }
 
@@ -82,7 +74,7 @@ namespace GarleNix.VtWsClient
 
         public Hashtable DoListTypes(ArrayList fieldTypeList)
         {
-            return (Hashtable)DoInvoke("listtypes", Data("fieldTypeList", ToJSONString(fieldTypeList ?? new ArrayList())), "GET");
+            return (Hashtable)DoInvoke("listtypes", Data("fieldTypeList", ToJSONString(fieldTypeList)), "GET");
         }
 
         private static Dictionary<string, string> Data(params string[] pairs)
@@ -102,7 +94,7 @@ namespace GarleNix.VtWsClient
         /// </summary>
         public object DoInvoke(string operation, Dictionary<string, string> postData, string method)
         {
-            return Send(operation, postData ?? new Dictionary<string, string>(), method);
+            return Send(operation, postData, method);
         }
 
         public string ToJSONString(object value)
@@ -130,8 +122,7 @@ namespace GarleNix.VtWsClient
                 web.Encoding = Encoding.UTF8;
                 if (string.Equals(method, "GET", StringComparison.OrdinalIgnoreCase))
                 {
-                    string separator = serviceUrl.Contains("?") ? "&" : "?";
-                    answer = web.DownloadString(serviceUrl + separator + form);
+                    answer = web.DownloadString(serviceUrl + "?" + form);
                 }
                 else
                 {
