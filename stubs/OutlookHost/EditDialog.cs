@@ -59,7 +59,7 @@ internal static class EditDialog
     {
         Type t = p.PropertyType;
         bool simple = t == typeof(string) || t == typeof(DateTime) || t == typeof(int) || t == typeof(bool) || t.IsEnum;
-        return simple && p.GetSetMethod() != null && !p.Name.EndsWith("UTC") && p.Name != "Complete" && p.Name != "FullName";
+        return simple && p.GetSetMethod() != null && p.GetGetMethod() != null;
     }
 
     private static Control Editor(PropertyInfo p, object value)

@@ -108,11 +108,7 @@ internal class ExplorerForm : Form
             {
                 continue;
             }
-            if (control.BeginGroup && target.Count > 0)
-            {
-                target.Add(new ToolStripSeparator());
-            }
-            var item = new ToolStripMenuItem(control.Caption) { Enabled = control.Enabled, ToolTipText = control.TooltipText };
+            var item = new ToolStripMenuItem(control.Caption) { Enabled = control.Enabled };
             if (control is CommandBarPopup popup)
             {
                 AddControls(item.DropDownItems, popup.Controls);

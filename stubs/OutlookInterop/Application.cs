@@ -1,6 +1,5 @@
 // A plain stand-in for Outlook (not the real thing): application, namespace, explorer, folders.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using Microsoft.Office.Core;
 
@@ -42,12 +41,13 @@ public interface ItemsEvents_Event
 public class Application : ApplicationEvents_10_Event, ApplicationEvents_11_Event
 {
     private readonly Explorer explorer;
+    private readonly NameSpace session;
 
     // Stand-in only: opens (or creates) the mailbox store file; null keeps it in memory.
     public Application(string storeFilePath)
     {
         Store = new MailStore(storeFilePath);
-        Session = new NameSpace(Store);
+        session = new NameSpace(Store);
         explorer = new Explorer(Store.Default(OlDefaultFolders.olFolderInbox));
     }
 
@@ -58,12 +58,11 @@ public class Application : ApplicationEvents_10_Event, ApplicationEvents_11_Even
     // Stand-in only: the store behind this application.
     public MailStore Store { get; }
 
-    public NameSpace Session { get; }
     public string Version => "16.0.0.0";
 
     public Explorer ActiveExplorer() => explorer;
 
-    public NameSpace GetNamespace(string Type) => Session;
+    public NameSpace GetNamespace(string Type) => session;
 
     // Stand-in only: raises Quit, as Outlook does when it closes.
     public void RaiseQuit()
@@ -74,7 +73,7 @@ public class Application : ApplicationEvents_10_Event, ApplicationEvents_11_Even
     // Stand-in only: raises ItemContextMenuDisplay for the explorer's selection; returns the bar the add-in filled.
     public CommandBar RaiseItemContextMenuDisplay()
     {
-        CommandBar bar = new CommandBar("Context Menu");
+        CommandBar bar = new CommandBar();
         Selection selection = explorer.Selection;
         Sink.Run(() => ItemContextMenuDisplay?.Invoke(bar, selection), "ItemContextMenuDisplay");
         return bar;
@@ -83,7 +82,7 @@ public class Application : ApplicationEvents_10_Event, ApplicationEvents_11_Even
     // Stand-in only: raises FolderContextMenuDisplay for a folder; returns the bar the add-in filled.
     public CommandBar RaiseFolderContextMenuDisplay(MAPIFolder folder)
     {
-        CommandBar bar = new CommandBar("Folder Context Menu");
+        CommandBar bar = new CommandBar();
         MAPIFolder wrapper = folder.Target.Wrap();
         Sink.Run(() => FolderContextMenuDisplay?.Invoke(bar, wrapper), "FolderContextMenuDisplay");
         return bar;
@@ -142,7 +141,7 @@ public class Explorer : ExplorerEvents_10_Event
     }
 }
 
-public class Selection : IEnumerable
+public class Selection
 {
     private readonly List<object> items;
 
@@ -153,8 +152,6 @@ public class Selection : IEnumerable
 
     public int Count => items.Count;
     public object this[object Index] => items[Convert.ToInt32(Index) - 1];
-
-    public IEnumerator GetEnumerator() => items.GetEnumerator();
 }
 
 // A fresh wrapper over a stored folder, as Outlook hands out.

@@ -29,35 +29,25 @@ public enum OlImportance
 public enum OlSensitivity
 {
     olNormal = 0,
-    olPersonal = 1,
-    olPrivate = 2,
-    olConfidential = 3
+    olPrivate = 2
 }
 
 public enum OlMeetingStatus
 {
     olNonMeeting = 0,
     olMeeting = 1,
-    olMeetingReceived = 3,
     olMeetingCanceled = 5,
     olMeetingReceivedAndCanceled = 7
 }
 
 public enum OlRecurrenceState
 {
-    olApptNotRecurring = 0,
-    olApptMaster = 1,
-    olApptOccurrence = 2,
-    olApptException = 3
+    olApptNotRecurring = 0
 }
 
 public enum OlUserPropertyType
 {
-    olText = 1,
-    olNumber = 3,
-    olDateTime = 5,
-    olYesNo = 6,
-    olInteger = 20
+    olText = 1
 }
 
 public enum OlTaskStatus
@@ -71,8 +61,6 @@ public enum OlTaskStatus
 
 public enum OlMailRecipientType
 {
-    olOriginator = 0,
     olTo = 1,
-    olCC = 2,
-    olBCC = 3
+    olCC = 2
 }

@@ -7,11 +7,8 @@ namespace Microsoft.Office.Interop.Outlook;
 public class MailItem : OutlookItem
 {
     public string SenderEmailAddress { get => S(); set => Set(value); }
-    public string SenderName { get => Has("SenderName") ? S() : SenderEmailAddress; set => Set(value); }
     public string To { get => S(); set => Set(value); }
-    public string CC { get => S(); set => Set(value); }
-    public DateTime ReceivedTime { get => D(CreationTime); set => Set(value); }
-    public DateTime SentOn { get => D(ReceivedTime); set => Set(value); }
+    public DateTime SentOn { get => D(CreationTime); set => Set(value); }
     public Recipients Recipients => new Recipients(this);
     public Attachments Attachments => new Attachments(this);
 }
@@ -20,20 +17,7 @@ public class ContactItem : OutlookItem
 {
     public string FirstName { get => S(); set => Set(value); }
     public string LastName { get => S(); set => Set(value); }
-
-    // First and last name; setting it splits it at the last space.
-    public string FullName
-    {
-        get => (FirstName + " " + LastName).Trim();
-        set
-        {
-            string name = (value ?? "").Trim();
-            int space = name.LastIndexOf(' ');
-            FirstName = space < 0 ? name : name.Substring(0, space).Trim();
-            LastName = space < 0 ? "" : name.Substring(space + 1);
-        }
-    }
-
+    public string FullName => (FirstName + " " + LastName).Trim();
     public string Email1Address { get => S(); set => Set(value); }
     public string Email2Address { get => S(); set => Set(value); }
     public string BusinessTelephoneNumber { get => S(); set => Set(value); }
@@ -41,7 +25,6 @@ public class ContactItem : OutlookItem
     public string HomeTelephoneNumber { get => S(); set => Set(value); }
     public string JobTitle { get => S(); set => Set(value); }
     public string Department { get => S(); set => Set(value); }
-    public string CompanyName { get => S(); set => Set(value); }
     public string MailingAddressStreet { get => S(); set => Set(value); }
     public string MailingAddressCity { get => S(); set => Set(value); }
     public string MailingAddressState { get => S(); set => Set(value); }
@@ -58,20 +41,9 @@ public class AppointmentItem : OutlookItem
     public DateTime Start { get => D(DefaultStart()); set => Set(value); }
     public DateTime End { get => D(Start.AddMinutes(30)); set => Set(value); }
 
-    // Start in UTC; a value set is taken as UTC whatever its Kind (as over COM) and moves Start.
-    public DateTime StartUTC
-    {
-        get => Start.ToUniversalTime();
-        set => Start = DateTime.SpecifyKind(value, DateTimeKind.Utc).ToLocalTime();
-    }
-
-    public DateTime EndUTC
-    {
-        get => End.ToUniversalTime();
-        set => End = DateTime.SpecifyKind(value, DateTimeKind.Utc).ToLocalTime();
-    }
-
-    public int Duration => (int)(End - Start).TotalMinutes;
+    // Setting it moves Start; the value is taken as UTC whatever its Kind (as over COM).
+    public DateTime StartUTC { set => Start = DateTime.SpecifyKind(value, DateTimeKind.Utc).ToLocalTime(); }
+    public DateTime EndUTC { set => End = DateTime.SpecifyKind(value, DateTimeKind.Utc).ToLocalTime(); }
     public OlMeetingStatus MeetingStatus { get => E(OlMeetingStatus.olNonMeeting); set => Set(value); }
     public int ReminderMinutesBeforeStart { get => I(15); set => Set(value); }
     public bool ReminderSet { get => B(true); set => Set(value); }
@@ -94,34 +66,5 @@ public class TaskItem : OutlookItem
     // 4501-01-01 means none, as in Outlook.
     public DateTime StartDate { get => D(None); set => Set(value); }
     public DateTime DueDate { get => D(None); set => Set(value); }
-
-    // Setting olTaskComplete also makes PercentComplete 100.
-    public OlTaskStatus Status
-    {
-        get => E(OlTaskStatus.olTaskNotStarted);
-        set
-        {
-            Set(value);
-            if (value == OlTaskStatus.olTaskComplete)
-            {
-                Set(100, "PercentComplete");
-            }
-        }
-    }
-
-    public bool Complete
-    {
-        get => Status == OlTaskStatus.olTaskComplete;
-        set
-        {
-            if (value || Complete)
-            {
-                Status = value ? OlTaskStatus.olTaskComplete : OlTaskStatus.olTaskInProgress;
-            }
-        }
-    }
-
-    public int PercentComplete { get => I(0); set => Set(value); }
-    public bool ReminderSet { get => B(false); set => Set(value); }
-    public DateTime ReminderTime { get => D(None); set => Set(value); }
+    public OlTaskStatus Status { get => E(OlTaskStatus.olTaskNotStarted); set => Set(value); }
 }

@@ -38,13 +38,13 @@ public abstract class OutlookItem
     public string EntryID { get; private set; }
 
     public DateTime LastModificationTime => D(DateTime.Now);
-    public DateTime CreationTime => D(LastModificationTime);
+    internal DateTime CreationTime => D(LastModificationTime);
     public string Subject { get => S(); set => Set(value); }
     public string Body { get => S(); set => Set(value); }
     public OlImportance Importance { get => E(OlImportance.olImportanceNormal); set => Set(value); }
     public OlSensitivity Sensitivity { get => E(OlSensitivity.olNormal); set => Set(value); }
 
-    // The folder the item is in (a new wrapper).
+    // The folder the item is in (a new wrapper); the add-in reads it late-bound (Utils.recordDeletedItem).
     public object Parent => Folder?.Wrap();
 
     public UserProperties UserProperties => new UserProperties(this);
@@ -144,8 +144,7 @@ public abstract class OutlookItem
         }
         foreach (Attachment a in AttachmentList)
         {
-            x.Add(new XElement("Attachment", new XAttribute("file", a.FileName), new XAttribute("display", a.DisplayName),
-                Convert.ToBase64String(a.Data)));
+            x.Add(new XElement("Attachment", new XAttribute("file", a.FileName), Convert.ToBase64String(a.Data)));
         }
         return x;
     }
@@ -176,9 +175,7 @@ public abstract class OutlookItem
             }
             else if (name == "Attachment")
             {
-                string file = (string)e.Attribute("file") ?? "attachment";
-                byte[] data = Convert.FromBase64String(e.Value.Trim());
-                AttachmentList.Add(new Attachment(this, file, (string)e.Attribute("display") ?? file, data));
+                AttachmentList.Add(new Attachment((string)e.Attribute("file") ?? "attachment", Convert.FromBase64String(e.Value.Trim())));
             }
         }
         if (EntryID.Length > 0)

@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace Microsoft.Office.Interop.Outlook;
 
-public class UserProperties : IEnumerable
+public class UserProperties
 {
     private readonly OutlookItem item;
 
@@ -16,20 +16,13 @@ public class UserProperties : IEnumerable
         this.item = item;
     }
 
-    public int Count => item.PropertyList.Count;
-
-    // By name (null when missing, as Outlook does) or 1-based index.
-    public UserProperty this[object Index] => Index is string name ? Find(name) : item.PropertyList[Convert.ToInt32(Index) - 1];
-
-    public UserProperty Find(string Name, object Custom = null)
-    {
-        return item.PropertyList.Find(p => string.Equals(p.Name, Name, StringComparison.OrdinalIgnoreCase));
-    }
+    // By name; null when missing, as Outlook does.
+    public UserProperty this[object Index] => item.PropertyList.Find(p => string.Equals(p.Name, (string)Index, StringComparison.OrdinalIgnoreCase));
 
     // Adds the property to the item (stored by Save); an existing one is returned.
     public UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields = null, object DisplayFormat = null)
     {
-        UserProperty property = Find(Name);
+        UserProperty property = this[Name];
         if (property == null)
         {
             property = new UserProperty(Name, Type, null);
@@ -37,8 +30,6 @@ public class UserProperties : IEnumerable
         }
         return property;
     }
-
-    public IEnumerator GetEnumerator() => item.PropertyList.ToArray().GetEnumerator();
 }
 
 public class UserProperty
@@ -50,10 +41,9 @@ public class UserProperty
         Value = value ?? "";
     }
 
-    public string Name { get; }
-    public OlUserPropertyType Type { get; }
+    internal string Name { get; }
+    internal OlUserPropertyType Type { get; }
     public object Value { get; set; }
-
 }
 
 public class Recipients : IEnumerable
@@ -108,16 +98,16 @@ public class Recipient
         Type = (int)OlMailRecipientType.olTo;
     }
 
-    public string Name { get; set; }
+    public string Name { get; private set; }
 
     // Empty until resolved.
     public string Address { get; internal set; }
 
     public bool Resolved { get; internal set; }
-    public bool Sendable { get => Resolved; set { } }
+    public bool Sendable => Resolved;
 
-    // OlMailRecipientType: 1 = To, 2 = CC, 3 = BCC.
-    public int Type { get; set; }
+    // OlMailRecipientType: 1 = To, 2 = CC.
+    public int Type { get; internal set; }
 
     // An e-mail address resolves to itself, else a contact's full name or e-mail address.
     public bool Resolve()
@@ -158,28 +148,21 @@ public class Attachments : IEnumerable
     }
 
     public int Count => item.AttachmentList.Count;
-    public Attachment this[object Index] => item.AttachmentList[Convert.ToInt32(Index) - 1];
-
 
     public IEnumerator GetEnumerator() => item.AttachmentList.ToArray().GetEnumerator();
 }
 
 public class Attachment
 {
-    private readonly OutlookItem item;
     internal readonly byte[] Data;
 
-    internal Attachment(OutlookItem item, string fileName, string displayName, byte[] data)
+    internal Attachment(string fileName, byte[] data)
     {
-        this.item = item;
         FileName = fileName;
-        DisplayName = displayName;
         Data = data;
     }
 
     public string FileName { get; }
-    public string DisplayName { get; set; }
-    public int Size => Data.Length;
 
     // Writes the attachment's bytes to a file.
     public void SaveAsFile(string Path)

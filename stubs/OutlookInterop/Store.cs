@@ -88,7 +88,7 @@ public class MailStore
     }
 
     // Writes the whole store to its file.
-    public void Write()
+    internal void Write()
     {
         if (Path != null)
         {
