@@ -813,14 +813,13 @@ namespace GarleNix.Forms
                 {
                     GridView.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
                 }
-                int rowcount = 0;
-                // The first record goes into the row the grid already holds at index 0 after
-                // clearGridView; each later record gets a row from Rows.Add, which returns the new
-                // row's index.
+                // Every record gets a row from Rows.Add, which returns the new row's index. The
+                // grid's new-row placeholder is off: under Mono it keeps no values and is never
+                // among SelectedRows.
+                GridView.AllowUserToAddRows = false;
                 for (int i = 0; i < filteredRecords.Count; i++)
                 {
-                    if (i != 0)
-                        rowcount = GridView.Rows.Add();
+                    int rowcount = GridView.Rows.Add();
                     // fill the column of corresponding row
 
                     for (int j = 0; j < headers.Count; j++)
