@@ -78,14 +78,13 @@ namespace OutlookDBUpdate
             {
 
                 // A rerun fails with SQLite's "duplicate column name" error, which is treated as
-                // already applied. Any other failure is only printed, and the remaining steps
-                // still run.
+                // already applied. Any other failure throws to Main, which prints it.
                 if (e.Message.Contains("duplicate"))
                 {
                     System.Console.WriteLine("TABLE ALREADY UPDATED");
                 }
                 else
-                    System.Console.WriteLine(e.Message);
+                    throw;
             }
 
 
@@ -106,7 +105,7 @@ namespace OutlookDBUpdate
                     System.Console.WriteLine("TABLE ALREADY UPDATED");
                 }
                 else
-                    System.Console.WriteLine(e.Message);
+                    throw;
             }
 
             // versionno is concatenated unquoted, so "3.3" is stored as the REAL 3.3, not text.
@@ -121,9 +120,10 @@ namespace OutlookDBUpdate
                 cmd.ExecuteNonQuery();
                 System.Console.WriteLine("TABLE UPDATED");
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                System.Console.WriteLine(e.Message);
+                // Main prints the failure and reports no success.
+                throw;
             }
 
 
