@@ -35,18 +35,24 @@ namespace GarleNix
                 // default encoding, UTF-8.
                 streamReader = new StreamReader(filePath);
             }
-            while ((line = streamReader.ReadLine()) != null)
+            try
             {
-                // Lines starting with "[" are section headers and are skipped.
-                if (line.Contains(keyValueSeperator) && !line.StartsWith("["))
+                while ((line = streamReader.ReadLine()) != null)
                 {
-                    String[] wordsArray = line.Split(keyValueSeperator);
-                    // Only the first two parts are used, so "A=b=c" stores "b" for "A". A repeated
-                    // key makes Add throw.
-                    languageStringHolder.Add(wordsArray[0], wordsArray[1]);
+                    // Lines starting with "[" are section headers and are skipped.
+                    if (line.Contains(keyValueSeperator) && !line.StartsWith("["))
+                    {
+                        String[] wordsArray = line.Split(keyValueSeperator);
+                        // Only the first two parts are used, so "A=b=c" stores "b" for "A". A
+                        // repeated key makes Add throw, and the file is still closed.
+                        languageStringHolder.Add(wordsArray[0], wordsArray[1]);
+                    }
                 }
             }
-            streamReader.Close();
+            finally
+            {
+                streamReader.Close();
+            }
             return languageStringHolder;
         }
 

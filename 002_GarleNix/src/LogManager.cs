@@ -67,12 +67,14 @@ namespace GarleNix
 
         public static void writeToFile(String filePath, String message)
         {
-            FileStream fileStream = new FileStream(filePath, FileMode.Append);
-            // ASCII encodes one byte per char, so message.Length equals the byte count. Non-ASCII
-            // chars are written as '?'.
-            fileStream.Write(Encoding.ASCII.GetBytes(message), 0, message.Length);
-            fileStream.Write(Encoding.ASCII.GetBytes(Environment.NewLine), 0, Environment.NewLine.Length);
-            fileStream.Close();
+            using (FileStream fileStream = new FileStream(filePath, FileMode.Append))
+            {
+                // Non-ASCII chars are written as '?'; a surrogate pair can become a single one, so
+                // the byte count can be less than message.Length.
+                byte[] bytes = Encoding.ASCII.GetBytes(message);
+                fileStream.Write(bytes, 0, bytes.Length);
+                fileStream.Write(Encoding.ASCII.GetBytes(Environment.NewLine), 0, Environment.NewLine.Length);
+            }
         }
 
     }

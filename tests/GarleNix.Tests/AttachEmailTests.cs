@@ -136,6 +136,47 @@ namespace GarleNix.Tests
             }
         }
 
+        /// <summary>
+        /// Presses Stop (confirmed) in the sending window as soon as it shows, before its first
+        /// mail is sent: the filter sees the messages that window's first DoEvents handles.
+        /// </summary>
+        private class StopWhenSending : IMessageFilter
+        {
+            private bool pressed;
+
+            public bool PreFilterMessage(ref Message message)
+            {
+                Form sending = Application.OpenForms.Cast().FirstOrDefault(f => f.GetType().Name == "ProgressStatus" && f.Visible);
+                if (!pressed && sending != null)
+                {
+                    pressed = true;
+                    sending.BeginInvoke((Action)(() => find<Button>(sending, "stopSyncButton").PerformClick()));
+                }
+                return false;
+            }
+        }
+
+        [Fact]
+        public void StopWhileSendingShowsNoSuccessAndMarksNoMail()
+        {
+            using (AddinSession session = new AddinSession())
+            {
+                session.Login();
+                Outlook.MAPIFolder inbox = select(session, Outlook.OlDefaultFolders.olFolderInbox, 1, 2);
+                StopWhenSending stopper = new StopWhenSending();
+                attach(session, form =>
+                {
+                    searchAndPick(form);
+                    Application.AddMessageFilter(stopper);
+                    click(form, "AddvtigerCRM");
+                });
+                Application.RemoveMessageFilter(stopper);
+                Assert.Equal("Do you want to stop?", session.Messages.Last());
+                Assert.Single(crmRecords("Emails", "parent_id", "12x1"));
+                Assert.All(new[] { 1, 2 }, p => Assert.Null(((Outlook.MailItem)inbox.Items[p]).UserProperties["Norvivo"]));
+            }
+        }
+
         [Fact]
         public void NoSelectionNonMailsAndNoTickedFieldGiveTheirMessages()
         {

@@ -72,6 +72,18 @@ namespace GarleNix.Tests
                 user.ForceLogin = false;
                 user.ServerLastOperatedTime = DateTime.UtcNow.AddMinutes(-25);
                 Assert.Throws<Exception>(() => connector.login());
+
+                // A failed login leaves no fresh session behind: with the key put right the next
+                // call logs in again instead of using the client that never got a session.
+                loggedIn(session);
+                user.ForceLogin = true;
+                Assert.Throws<Exception>(() => connector.login(CrmStandIn.UserName, "wrong-key", session.Crm.Url));
+                user.ForceLogin = false;
+                Assert.Equal("Contacts", connector.getModuleDescription("Contacts")["name"]);
+
+                // Other credentials than the stored user's are checked even while that user's
+                // session is fresh.
+                Assert.Equal("INVALID_USER_CREDENTIALS", Assert.Throws<Exception>(() => connector.login(CrmStandIn.UserName, "wrong-key", session.Crm.Url)).Message);
             }
         }
 

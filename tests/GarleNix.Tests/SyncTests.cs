@@ -190,6 +190,25 @@ namespace GarleNix.Tests
                     Assert.Equal(new DateTime(2030, 3, 4, 16, 0, 0), quarterly.End);
                     Assert.Equal("Room 1", quarterly.Location);
                     Assert.Equal("0 0 0 0", sync(session, () => button.Execute()));
+
+                    // An event without its times stops the reading of the server's records; the
+                    // server time stays, so the meeting after it comes once the times are given.
+                    Thread.Sleep(1100);
+                    string untimed = (string)crm.DoCreate("Events", new Hashtable { { "subject", "Untimed" }, { "date_start", "2030-05-02" }, { "due_date", "2030-05-02" }, { "start_time", "" }, { "end_time", "" } })["id"];
+                    string planningId = (string)crm.DoCreate("Events", new Hashtable { { "subject", "Planning" }, { "activitytype", "Meeting" },
+                        { "start_time", "2030-05-03 08:00:00" }, { "end_time", "2030-05-03 09:00:00" }, { "attendees", new ArrayList { "bob@acme.example" } } })["id"];
+                    sync(session, () => button.Execute());
+                    crm.DoRevise(new Hashtable { { "id", untimed }, { "start_time", "2030-05-02 08:00:00" }, { "end_time", "2030-05-02 09:00:00" } });
+                    sync(session, () => button.Execute());
+                    Outlook.AppointmentItem planning = items<Outlook.AppointmentItem>(calendar).Single(a => a.Subject == "Planning");
+                    Assert.Equal(1, planning.Recipients.Count);
+
+                    // A change of the meeting in the CRM keeps one recipient for each attendee.
+                    Thread.Sleep(1100);
+                    crm.DoRevise(new Hashtable { { "id", planningId }, { "location", "Room 3" } });
+                    Assert.Equal("0 0 1 0", sync(session, () => button.Execute()));
+                    Assert.Equal("Room 3", planning.Location);
+                    Assert.Equal(new[] { "bob@acme.example" }, planning.Recipients.Cast<Outlook.Recipient>().Select(r => r.Address));
                 }
             }
             finally

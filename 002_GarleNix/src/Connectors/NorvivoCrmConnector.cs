@@ -100,18 +100,21 @@ namespace GarleNix.Connectors
             }
 
             // The client is static, so a re-login here replaces the session for every instance of
-            // this class.
+            // this class. Until the login succeeds the session counts as stale.
             client = new WSClient(this.ServerUrl);
+            userModel.ServerLastOperatedTime = DateTime.MinValue;
             success = client.DoLogin(this.UserName, this.AccessKey);
             userModel.VtUserId = client.UserId;
-            // Resetting the timestamp starts a new 25-minute window for isLoginNeeded.
-            userModel.ServerLastOperatedTime = DateTime.UtcNow;
+            // A successful login starts a new 25-minute window for isLoginNeeded.
+            if (success)
+                userModel.ServerLastOperatedTime = DateTime.UtcNow;
             return success;
         }
 
         /// <summary>
         /// Same as login() but uses the given credentials instead of the stored user's; the
-        /// freshness check still reads the stored user's timestamp.
+        /// stored user's fresh session is kept only when the given credentials are the stored
+        /// user's.
         /// </summary>
         public bool login(string vtUserName, string vtAccessKey, string vtUrl)
         {
@@ -121,15 +124,18 @@ namespace GarleNix.Connectors
             UserModel userModel = UserModel.getcurrentUserInfo();
             bool success = true;
 
-            if (!userModel.ForceLogin && !this.isLoginNeeded(DateTime.UtcNow))
+            if (!userModel.ForceLogin && !this.isLoginNeeded(DateTime.UtcNow) &&
+                vtUserName == userModel.VtUserName && vtAccessKey == userModel.VtAccessKey && vtUrl == userModel.VtUrl)
             {
                 return success;
             }
 
             client = new WSClient(this.ServerUrl);
+            userModel.ServerLastOperatedTime = DateTime.MinValue;
             success = client.DoLogin(this.UserName, this.AccessKey);
             userModel.VtUserId = client.UserId;
-            userModel.ServerLastOperatedTime = DateTime.UtcNow;
+            if (success)
+                userModel.ServerLastOperatedTime = DateTime.UtcNow;
             return success;
         }
 

@@ -82,7 +82,7 @@ namespace GarleNix.Controllers
                 // show the error message when there are no modules to attach found
                 if (emailEnabledModules.Count <= 0)
                 {
-                    Utils.showInformationDialog("ATTACH_EMAIL_NO_EMAIL_MODULES", LanguageTranslator.getTranslatedString("ATTACH_EMAIL_CAPTION"));
+                    Utils.showInformationDialog(LanguageTranslator.getTranslatedString("ATTACH_EMAIL_NO_EMAIL_MODULES"), LanguageTranslator.getTranslatedString("ATTACH_EMAIL_CAPTION"));
                     return;
                 }
 
@@ -185,12 +185,15 @@ namespace GarleNix.Controllers
                     selectedId = attachEmailForm.SelectedRecordId;
 
                     NorvivoEmailItems = prepareVitgerEmails(olEmailItems, selectedId);
-                    attachEmailTovtigerCRM(NorvivoEmailItems);
-                    Utils.showSucessDialog(LanguageTranslator.getTranslatedString("ATTACH_EMAIL_SUCESSFULLY"), LanguageTranslator.getTranslatedString("SUCCESS_CAPTION"));
-                    LogManager.writeToLog("Sucessfully attached the email");
-                  
-                    // mark the attachSucess flag.
-                    markAttached(emailItems);
+                    // A cancel while sending shows no success and marks no mail.
+                    if (attachEmailTovtigerCRM(NorvivoEmailItems))
+                    {
+                        Utils.showSucessDialog(LanguageTranslator.getTranslatedString("ATTACH_EMAIL_SUCESSFULLY"), LanguageTranslator.getTranslatedString("SUCCESS_CAPTION"));
+                        LogManager.writeToLog("Sucessfully attached the email");
+
+                        // mark the attachSucess flag.
+                        markAttached(emailItems);
+                    }
                 }
                 // Runs whether or not the user attached, but not on the early returns or when an
                 // exception is caught.
@@ -229,9 +232,10 @@ namespace GarleNix.Controllers
         /// This method will prepare and attach the outlook emails to norvivo modules.
         /// </summary>
         /// <param name="vtEmailItems">The collection of Norvivo emails to be attached</param>
-        public void attachEmailTovtigerCRM(List<NorvivoEmailModel> vtEmailItems)
+        /// <returns>False when the user cancelled the sending.</returns>
+        public bool attachEmailTovtigerCRM(List<NorvivoEmailModel> vtEmailItems)
         {
-            createEmails(vtEmailItems);
+            return createEmails(vtEmailItems);
         }
 
         /// <summary>
@@ -258,7 +262,8 @@ namespace GarleNix.Controllers
         /// Creating the list of emails to be attached
         /// </summary>
         /// <param name="vtEmailModels"></param>
-        public void createEmails(List<NorvivoEmailModel> vtEmailModels)
+        /// <returns>False when the user cancelled before every email was created.</returns>
+        public bool createEmails(List<NorvivoEmailModel> vtEmailModels)
         {
             ProgressStatus prgsBar = new ProgressStatus(ProgressBarStyle.Blocks, 0, vtEmailModels.Count);
             prgsBar.Show();
@@ -272,15 +277,25 @@ namespace GarleNix.Controllers
 
                 Application.DoEvents();
                 // create() runs before the cancel check, so the current item is still created.
-                // Records already created stay in the CRM after a cancel.
-                vtEmailModels[cntI].create();
-                if (prgsBar.StopSync == true)
+                // Records already created stay in the CRM after a cancel. A failed create closes
+                // the window before the error goes on to the caller.
+                try
+                {
+                    vtEmailModels[cntI].create();
+                }
+                catch (Exception)
                 {
                     prgsBar.Close();
-                    return;
+                    throw;
+                }
+                if (prgsBar.StopSync == true && cntI < vtEmailModels.Count - 1)
+                {
+                    prgsBar.Close();
+                    return false;
                 }
             }
             prgsBar.Close();
+            return true;
         }
         /// <summary>
         /// Removes the attachments folder and everything under it. A missing folder is a no-op.

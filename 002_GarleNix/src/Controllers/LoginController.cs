@@ -73,17 +73,21 @@ namespace GarleNix.Controllers
                 try
                 {
                     LogManager.writeToLog("Intializing the login operation ");
-                    // ForceLogin is raised only for this automatic login. Only
-                    // NorvivoCRMOlAddinError is handled here; other exceptions reach the caller.
+                    // ForceLogin is raised only for this automatic login, and lowered again even
+                    // when it throws. Only NorvivoCRMOlAddinError is handled here; other
+                    // exceptions reach the caller.
                     currentUserInfo.ForceLogin = true;
                      loginSucess = doLogin(currentUserInfo.VtUserName, currentUserInfo.VtAccessKey, currentUserInfo.VtUrl);
-                    currentUserInfo.ForceLogin = false;
                     LogManager.writeToLog("Login Sucessfull");
                 }
                 catch (NorvivoCRMOlAddinError error)
                 {
                     loginSucess = false;
                     error.showExceptionDialog();
+                }
+                finally
+                {
+                    currentUserInfo.ForceLogin = false;
                 }
                 if (loginSucess)
                     postLogin();

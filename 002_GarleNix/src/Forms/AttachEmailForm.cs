@@ -118,16 +118,15 @@ namespace GarleNix.Forms
             Cursor = Cursors.WaitCursor;
             // The cached TableLayoutPanel is reused as it is, so checkbox states survive switching
             // modules. Cache is reached through its type name, so they also carry into later
-            // dialogs.
-            if (Cache.loadedModuleFields.ContainsKey(module))
+            // dialogs. With useCache off the table is built again from the CRM.
+            if (useCache && Cache.loadedModuleFields.ContainsKey(module))
             {
                 FieldsSelectionPanel.Controls.Clear();
                 fieldTable = Cache.loadedModuleFields[module];
             }
             else
             {
-                // useCache is read only on this path, which is taken when no table is cached yet
-                // for the module.
+                // This path is taken when no table is cached yet for the module, or on Refresh.
                 NorvivoModuleDescription moduledesc = outlookUtils.getModuleInstance(module,useCache);
                 int columnCount = 3;
                 UserModel userInfo = UserModel.getcurrentUserInfo();
@@ -188,7 +187,7 @@ namespace GarleNix.Forms
                                        
                     count++;
                 }
-                Cache.loadedModuleFields.Add(module, fieldTable);
+                Cache.loadedModuleFields[module] = fieldTable;
             }
             FieldsSelectionPanel.AutoScroll = true;
             FieldsSelectionPanel.Controls.Add(fieldTable);
@@ -768,8 +767,14 @@ namespace GarleNix.Forms
                 // The search runs on the UI thread; the DoEvents call in the show methods lets the
                 // wait indicator paint first.
                 showSearchingInformation();
-                filteredRecords = Searchmodule.searchModuleRecords(module, searchFields, searchValue);
-                hideSeachingInforamtion();
+                try
+                {
+                    filteredRecords = Searchmodule.searchModuleRecords(module, searchFields, searchValue);
+                }
+                finally
+                {
+                    hideSeachingInforamtion();
+                }
                 clearGridView();
                 GridView.RowHeadersVisible = false;
                 GridView.ScrollBars = System.Windows.Forms.ScrollBars.Both;
@@ -939,6 +944,7 @@ namespace GarleNix.Forms
                         emailBodyHeight = panelText.Value.Height;
                     }
                 }
+                prevBodyPanel = null;
             }
         }
 
@@ -1017,8 +1023,8 @@ namespace GarleNix.Forms
         private Hashtable fillRecordValues()
         {
             string val = SearchPattern.Text;
-            // The pattern is not anchored, so the text only needs to contain an address somewhere.
-            Regex regex = new Regex(@"[\w-]+@([\w-]+\.)+[\w-]+", RegexOptions.Compiled);
+            // The pattern is anchored, so the whole text must be one address.
+            Regex regex = new Regex(@"^[\w.-]+@([\w-]+\.)+[\w-]+$", RegexOptions.Compiled);
             if (!string.IsNullOrEmpty(val) && regex.IsMatch(val))
             {
                 string[]mailVal = val.Split('@');

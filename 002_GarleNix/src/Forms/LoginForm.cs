@@ -85,10 +85,9 @@ namespace GarleNix.Forms
             Boolean loginResult;                
             try {
                 // ForceLogin is set before doLogin so that call runs with it on, and it is cleared
-                // after doLogin returns.
+                // once doLogin is done, also when it throws.
                 user.ForceLogin = true;
                 loginResult = loginController.doLogin(UserName.Text, AccessKey.Text, Url.Text);
-                user.ForceLogin = false;
 
                 LogManager.writeToLog("Login Sucessfull");
             }catch(NorvivoCRMOlAddinError error){ 
@@ -106,6 +105,8 @@ namespace GarleNix.Forms
                 LogManager.writeToDebug(newError.Message);
                 LogManager.writeToDebug(newError.StackTrace);
 
+            } finally {
+                user.ForceLogin = false;
             }
 
              // The remember and auto-login choices are saved only after a successful sign-in. A

@@ -460,10 +460,15 @@ namespace GarleNix.Models
                         }
                     }
 
+                    // Only attendees not kept above are added.
                     for (int i = 0; i < Attendees.Count; i++)
                     {
                         Hashtable recipient = (Hashtable)Attendees[i];
-                        appointmentItem.Recipients.Add(recipient["name"].ToString());
+                        bool kept = false;
+                        foreach (Recipient current in appointmentItem.Recipients)
+                            kept = kept || current.Address == recipient["email"].ToString();
+                        if (!kept)
+                            appointmentItem.Recipients.Add(recipient["name"].ToString());
                     }
 
                     if (!appointmentItem.Recipients.ResolveAll())

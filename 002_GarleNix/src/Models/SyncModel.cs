@@ -472,6 +472,7 @@ namespace GarleNix.Models
                 LogManager.writeToDebug("getAllSyncRecords");
                 LogManager.writeToDebug(e.Message);
                 LogManager.writeToDebug(e.StackTrace);
+                progressViewer.Close();
             }
         }
         
@@ -490,7 +491,8 @@ namespace GarleNix.Models
 
                 // The sets are reset on every call, so a second call replaces the earlier server
                 // records instead of adding to them. Exceptions are logged and swallowed, which
-                // can leave the lists partly filled.
+                // can leave the lists partly filled; the server time then stays where it was, so
+                // the records left out come again next run.
                 vtChangedItemIds = new Dictionary<string, OutlookBaseModel>();
                 vtDeletedItemIds = new Dictionary<string, OutlookBaseModel>();
 
@@ -539,6 +541,7 @@ namespace GarleNix.Models
             {
                 LogManager.writeToDebug(e.Message);
                 LogManager.writeToDebug(e.StackTrace);
+                _vtMaxModifiedTime = prevVtSyncTime;
             }
         }
 
@@ -1044,10 +1047,12 @@ namespace GarleNix.Models
                                 {
                                     try
                                     {
-                                        // Add throws ArgumentException when this Outlook record
-                                        // already has a partner. The empty catch then keeps the
+                                        // Both records are marked as paired, so neither pairs
+                                        // again. Should Add still throw, the empty catch keeps the
                                         // first pairing and skips the mode changes below.
                                         replicatedcontacts.Add(outlookSyncRecords[j], norvivoSyncRecords[i]);
+                                        outlookrecord.AddedToConflict = true;
+                                        vtigerrecord.AddedToConflict = true;
 
                                         //to update entry, not create entry...whose subject and times are same in both outlook and norvivo
                                         norvivoSyncRecords[i].Mode = "update";
