@@ -204,17 +204,16 @@ namespace GarleNix.Models
         public void getOutlookSyncRecords()
         {
             DateTime olMaxModifiedTime = new DateTime();
-            Utils outlookAddinUtils = new Utils();
             _olChangedCount = _olDeletedCount = 0;
 
             UserModel currentUser = UserModel.getcurrentUserInfo();
 
-            string folderEntryId = outlookAddinUtils.getSyncFolderEntryId(SyncModule);
+            string folderEntryId = outlookUtils.getSyncFolderEntryId(SyncModule);
 
             // initialSync is set only when the stored time comes back as DateTime.MinValue. It
             // skips the deleted-item scan below and makes clearOlStoredDeletedItemsInfo drop all
             // stored deletes for the folder.
-            DateTime olLastsyncTime = outlookAddinUtils.getLastSyncTime(currentUser.UserId, currentUser.VtUserName, folderEntryId).ToLocalTime();
+            DateTime olLastsyncTime = outlookUtils.getLastSyncTime(currentUser.UserId, currentUser.VtUserName, folderEntryId).ToLocalTime();
             if (olLastsyncTime == DateTime.MinValue)
                 initialSync = true;
             else
@@ -230,7 +229,7 @@ namespace GarleNix.Models
             // _olMaxModifiedTime is not set here.
             if (currentUser.outlookToNorvivo || currentUser.bothWay)
             {
-                Outlook.Items changedOlItems = outlookAddinUtils.getOutlookSyncRecords(SyncModule, olLastsyncTime);
+                Outlook.Items changedOlItems = outlookUtils.getOutlookSyncRecords(SyncModule, olLastsyncTime);
                 // Sort with false orders ascending, so items are read oldest first, and
                 // putSyncRecordsInBatch relies on that order when stopped. Outlook collections are
                 // 1-based, hence the loop from 1.
@@ -300,7 +299,7 @@ namespace GarleNix.Models
                 //not required if this is the first sync
                 if (!initialSync && !StopSync)
                 {
-                    ArrayList deletedOlItems = outlookAddinUtils.getDeletedItems(currentUser.UserId, folderEntryId);
+                    ArrayList deletedOlItems = outlookUtils.getDeletedItems(currentUser.UserId, folderEntryId);
 
                     for (int i = 0; i < deletedOlItems.Count; i++)
                     {
@@ -436,7 +435,7 @@ namespace GarleNix.Models
                 string folderEntryId = outlookUtils.getSyncFolderEntryId(SyncModule);
 
                 bool more = (bool)intialSyncRecords["more"];
-                bool flg = true;
+                bool notStopped = true;
 
                 string syncKey = outlookUtils.getNorvivoSyncKey(currentUserModel.UserId, currentUserModel.VtUserName, folderEntryId, true);
 
@@ -447,7 +446,7 @@ namespace GarleNix.Models
                 // Pages are fetched until the server reports no more or the user stops. Each
                 // request starts from the previous page's lastModifiedTime. Any exception is
                 // logged and swallowed, leaving norvivoServerResult as it was.
-                while (more && flg)
+                while (more && notStopped)
                 {
                     Hashtable moreNorvivoSyncRecords = serverConnector.getSyncRecords(SyncModule, lastSyncTime.ToString(), syncKey, false);
                     allNorvivoSyncRecords = mergeTwoServerResults(allNorvivoSyncRecords, moreNorvivoSyncRecords);
@@ -458,7 +457,7 @@ namespace GarleNix.Models
 
                     more = (bool)allNorvivoSyncRecords["more"];
                     lastSyncTime = Convert.ToInt64(allNorvivoSyncRecords["lastModifiedTime"]);
-                    flg = !progressViewer.StopSync;
+                    notStopped = !progressViewer.StopSync;
                 }
                 norvivoServerResult = allNorvivoSyncRecords;
                 prepeareNorvivoSyncRecords(norvivoServerResult);
@@ -819,17 +818,17 @@ namespace GarleNix.Models
         {
             // All four sets are keyed by Outlook entry id. olChangedItemIds holds only items that
             // passed filterOutlookRecords.
-            List<string> o = olChangedItemIds.Keys.ToList();
+            List<string> olChangedIds = olChangedItemIds.Keys.ToList();
 
-            List<string> ol = olDeletedItemIds.Keys.ToList();
+            List<string> olDeletedIds = olDeletedItemIds.Keys.ToList();
 
-            List<string> v = vtChangedItemIds.Keys.ToList();
+            List<string> vtChangedIds = vtChangedItemIds.Keys.ToList();
 
-            List<string> vt = vtDeletedItemIds.Keys.ToList();
+            List<string> vtDeletedIds = vtDeletedItemIds.Keys.ToList();
 
             // For an item changed in Outlook but deleted on the server, the Outlook change is
             // ignored and the server delete is applied in Outlook.
-            var update = o.Intersect(vt);
+            var update = olChangedIds.Intersect(vtDeletedIds);
 
             foreach (string updateId in update)
             {
@@ -839,7 +838,7 @@ namespace GarleNix.Models
             // For an item updated on the server but deleted in Outlook, the server update is
             // ignored and the Outlook delete goes to the server. Only server updates are keyed
             // here, because created records carry no Outlook entry id yet.
-            var delete = v.Intersect(ol);
+            var delete = vtChangedIds.Intersect(olDeletedIds);
 
             foreach (string deleteId in delete)
             {
@@ -851,7 +850,7 @@ namespace GarleNix.Models
             // item deleted on both sides is ignored in both directions. Its id still goes to the
             // server as a mapping row without a mode, and its stored deleted-item record is
             // cleared.
-            deleteCommonIds = vt.Intersect(ol);
+            deleteCommonIds = vtDeletedIds.Intersect(olDeletedIds);
 
             foreach (string deleteId in deleteCommonIds)
             {
@@ -933,11 +932,11 @@ namespace GarleNix.Models
 
                 if (deleteCommonIds != null)
                 {
-                    ArrayList cleardelids  = new ArrayList();
+                    ArrayList clearedDeletedIds = new ArrayList();
 
                     foreach (string delId in deleteCommonIds)
-                        cleardelids.Add(delId);
-                    outlookUtils.clearDeletedItems(currentUser.UserId, folderEntryId, cleardelids);
+                        clearedDeletedIds.Add(delId);
+                    outlookUtils.clearDeletedItems(currentUser.UserId, folderEntryId, clearedDeletedIds);
                 }
             }
         }
@@ -951,7 +950,7 @@ namespace GarleNix.Models
         /// </summary>
         public void checkConflictResolution()
         {
-            Dictionary<OutlookBaseModel, OutlookBaseModel> replicatedcontacts = new Dictionary<OutlookBaseModel, OutlookBaseModel>();
+            Dictionary<OutlookBaseModel, OutlookBaseModel> conflictingRecords = new Dictionary<OutlookBaseModel, OutlookBaseModel>();
 
             // Every server record is compared with every Outlook record, so the cost is the
             // product of both counts. Records in delete mode never pair.
@@ -965,7 +964,7 @@ namespace GarleNix.Models
                     {
                         if (String.Compare(outlookSyncRecords[j].OutlookEntryId, norvivoSyncRecords[i].OutlookEntryId) == 0)
                         {
-                            replicatedcontacts.Add(outlookSyncRecords[j], norvivoSyncRecords[i]);
+                            conflictingRecords.Add(outlookSyncRecords[j], norvivoSyncRecords[i]);
 
                             outlookrecord.AddedToConflict = true;
                             vtigerrecord.AddedToConflict = true;
@@ -976,14 +975,14 @@ namespace GarleNix.Models
                             // strings are equal, case included. A record with no e-mail on either
                             // side never pairs this way. Both model types must expose
                             // EmailAddress, or GetProperty returns null and this line throws.
-                            object misses2 = outlookrecord.GetType().GetProperty("EmailAddress").GetValue(outlookrecord, null);
-                            object newEmail2 = vtigerrecord.GetType().GetProperty("EmailAddress").GetValue(vtigerrecord, null);
+                            object outlookEmail = outlookrecord.GetType().GetProperty("EmailAddress").GetValue(outlookrecord, null);
+                            object norvivoEmail = vtigerrecord.GetType().GetProperty("EmailAddress").GetValue(vtigerrecord, null);
 
-                            if (misses2 != null && newEmail2 != null)
+                            if (outlookEmail != null && norvivoEmail != null)
                             {
-                                if (String.Compare(misses2.ToString(), newEmail2.ToString()) == 0)
+                                if (String.Compare(outlookEmail.ToString(), norvivoEmail.ToString()) == 0)
                                 {
-                                    replicatedcontacts.Add(outlookSyncRecords[j], norvivoSyncRecords[i]);
+                                    conflictingRecords.Add(outlookSyncRecords[j], norvivoSyncRecords[i]);
 
                                     outlookrecord.AddedToConflict = true;
                                     vtigerrecord.AddedToConflict = true;
@@ -1002,47 +1001,47 @@ namespace GarleNix.Models
                             {
 
                                 LogManager.writeToDebug("Sync Module : " + SyncModule);
-                                object oMisses2, vNewSubject;
+                                object outlookSubject, norvivoSubject;
 
-                                oMisses2 = outlookrecord.GetType().GetProperty("Subject").GetValue(outlookrecord, null);
-                                vNewSubject = vtigerrecord.GetType().GetProperty("Subject").GetValue(vtigerrecord, null);
+                                outlookSubject = outlookrecord.GetType().GetProperty("Subject").GetValue(outlookrecord, null);
+                                norvivoSubject = vtigerrecord.GetType().GetProperty("Subject").GetValue(vtigerrecord, null);
 
-                                LogManager.writeToDebug("Outlook Subject : " + oMisses2);
-                                LogManager.writeToDebug("Norvivo Subject : " + vNewSubject);
+                                LogManager.writeToDebug("Outlook Subject : " + outlookSubject);
+                                LogManager.writeToDebug("Norvivo Subject : " + norvivoSubject);
 
-                                DateTime osd, svd, soed, vsoed;
+                                DateTime outlookStart, norvivoStart, outlookEnd, norvivoEnd;
 
-                                osd = Convert.ToDateTime(outlookrecord.GetType().GetProperty("StartTime").GetValue(outlookrecord, null));
-                                svd = Convert.ToDateTime(vtigerrecord.GetType().GetProperty("StartTime").GetValue(vtigerrecord, null));
-                                soed = Convert.ToDateTime(outlookrecord.GetType().GetProperty("EndTime").GetValue(outlookrecord, null));
-                                vsoed = Convert.ToDateTime(vtigerrecord.GetType().GetProperty("EndTime").GetValue(vtigerrecord, null));
-                                string norvivoStartTime, norvivoEndTime, outlookSatrtTime, outlookEndTime;
+                                outlookStart = Convert.ToDateTime(outlookrecord.GetType().GetProperty("StartTime").GetValue(outlookrecord, null));
+                                norvivoStart = Convert.ToDateTime(vtigerrecord.GetType().GetProperty("StartTime").GetValue(vtigerrecord, null));
+                                outlookEnd = Convert.ToDateTime(outlookrecord.GetType().GetProperty("EndTime").GetValue(outlookrecord, null));
+                                norvivoEnd = Convert.ToDateTime(vtigerrecord.GetType().GetProperty("EndTime").GetValue(vtigerrecord, null));
+                                string norvivoStartTime, norvivoEndTime, outlookStartTime, outlookEndTime;
 
                                 // Tasks are compared by day only, calendar entries in
                                 // Config.dateComparisionTimeFormat. Outlook times are converted to
                                 // UTC; server times are compared as given.
                                 if (SyncModule.Equals("Tasks"))
                                 {
-                                    norvivoStartTime = svd.ToString("yyyy-MM-dd");
-                                    norvivoEndTime = vsoed.ToString("yyyy-MM-dd");
-                                    outlookSatrtTime = osd.ToUniversalTime().ToString("yyyy-MM-dd");
-                                    outlookEndTime = soed.ToUniversalTime().ToString("yyyy-MM-dd");
+                                    norvivoStartTime = norvivoStart.ToString("yyyy-MM-dd");
+                                    norvivoEndTime = norvivoEnd.ToString("yyyy-MM-dd");
+                                    outlookStartTime = outlookStart.ToUniversalTime().ToString("yyyy-MM-dd");
+                                    outlookEndTime = outlookEnd.ToUniversalTime().ToString("yyyy-MM-dd");
                                 }
                                 else
                                 {
-                                    norvivoStartTime = svd.ToString(Config.dateComparisionTimeFormat);
-                                    norvivoEndTime = vsoed.ToString(Config.dateComparisionTimeFormat);
-                                    outlookSatrtTime = osd.ToUniversalTime().ToString(Config.dateComparisionTimeFormat);
-                                    outlookEndTime = soed.ToUniversalTime().ToString(Config.dateComparisionTimeFormat);
+                                    norvivoStartTime = norvivoStart.ToString(Config.dateComparisionTimeFormat);
+                                    norvivoEndTime = norvivoEnd.ToString(Config.dateComparisionTimeFormat);
+                                    outlookStartTime = outlookStart.ToUniversalTime().ToString(Config.dateComparisionTimeFormat);
+                                    outlookEndTime = outlookEnd.ToUniversalTime().ToString(Config.dateComparisionTimeFormat);
                                 }
 
-                                LogManager.writeToDebug("OUTLOOK START TIME : " + outlookSatrtTime);
+                                LogManager.writeToDebug("OUTLOOK START TIME : " + outlookStartTime);
                                 LogManager.writeToDebug("NORVIVO START TIME : " + norvivoStartTime);
                                 LogManager.writeToDebug("OUTLOOK END TIME : " + outlookEndTime);
                                 LogManager.writeToDebug("NORVIVO END TIME : " + norvivoEndTime);
                                 //to find the record which is created in both ends
-                                if (String.Compare(oMisses2.ToString(), vNewSubject.ToString()) == 0 &&
-                                    String.Compare(outlookSatrtTime, norvivoStartTime) == 0 &&
+                                if (String.Compare(outlookSubject.ToString(), norvivoSubject.ToString()) == 0 &&
+                                    String.Compare(outlookStartTime, norvivoStartTime) == 0 &&
                                     String.Compare(outlookEndTime, norvivoEndTime) == 0)
                                 {
                                     try
@@ -1050,7 +1049,7 @@ namespace GarleNix.Models
                                         // Both records are marked as paired, so neither pairs
                                         // again. Should Add still throw, the empty catch keeps the
                                         // first pairing and skips the mode changes below.
-                                        replicatedcontacts.Add(outlookSyncRecords[j], norvivoSyncRecords[i]);
+                                        conflictingRecords.Add(outlookSyncRecords[j], norvivoSyncRecords[i]);
                                         outlookrecord.AddedToConflict = true;
                                         vtigerrecord.AddedToConflict = true;
 
@@ -1084,15 +1083,15 @@ namespace GarleNix.Models
                 loopConflicts = false;
 
             int count = 0;
-            foreach (KeyValuePair<OutlookBaseModel, OutlookBaseModel> cp in replicatedcontacts)
+            foreach (KeyValuePair<OutlookBaseModel, OutlookBaseModel> conflictPair in conflictingRecords)
             {
-                OutlookBaseModel outlookrecord = cp.Key;
-                OutlookBaseModel vtigerrecord = cp.Value;
+                OutlookBaseModel outlookrecord = conflictPair.Key;
+                OutlookBaseModel vtigerrecord = conflictPair.Value;
                 if (!loopConflicts)
                 {
                     // The last argument is the number of pairs still open; five pairs show 5, 4,
                     // 3, 2, 1.
-                    ConflictResolution frmconflictResolution = new ConflictResolution(outlookrecord, vtigerrecord, SyncModule, (replicatedcontacts.Count - count));
+                    ConflictResolution frmconflictResolution = new ConflictResolution(outlookrecord, vtigerrecord, SyncModule, (conflictingRecords.Count - count));
                     frmconflictResolution.ShowDialog();
                     outlookWin = frmconflictResolution.OutlookWin;
                     norvivoWin = frmconflictResolution.NorvivoWin;
@@ -1173,7 +1172,7 @@ namespace GarleNix.Models
             foreach (NorvivoFieldDetails ownerField in ownerFields)
                 tobeCheckedFields.Remove(ownerField);
 
-            bool flg = true;
+            bool allFilled = true;
             string fieldname = "";
             foreach (NorvivoFieldDetails mandField in tobeCheckedFields)
             {
@@ -1185,10 +1184,10 @@ namespace GarleNix.Models
                 if (rowResult[fieldname] == null)
                 {
                     LogManager.writeToLog(" there is no value for field " + fieldname);
-                    flg = false;
+                    allFilled = false;
                 }
             }
-            return flg;
+            return allFilled;
         }
 
         /// <summary>
@@ -1229,9 +1228,9 @@ namespace GarleNix.Models
                         replicatedDeletedIds.Add(row["id"]);
                     else
                     {
-                        Hashtable row1 = (Hashtable)row["values"];
-                        if (String.Compare(Convert.ToDateTime(row1["lastmodifiedtime"].ToString()).ToString(Config.dateComparisionTimeFormat), olMaxModifiedTime.ToString(Config.dateComparisionTimeFormat)) > 0)
-                            olMaxModifiedTime = Convert.ToDateTime((String)row1["lastmodifiedtime"]);
+                        Hashtable rowValues = (Hashtable)row["values"];
+                        if (String.Compare(Convert.ToDateTime(rowValues["lastmodifiedtime"].ToString()).ToString(Config.dateComparisionTimeFormat), olMaxModifiedTime.ToString(Config.dateComparisionTimeFormat)) > 0)
+                            olMaxModifiedTime = Convert.ToDateTime((String)rowValues["lastmodifiedtime"]);
                     }
                 }
 
@@ -1256,8 +1255,8 @@ namespace GarleNix.Models
                     // Stepping back a second makes items that share the last pushed second be read
                     // again next run, because the scan keeps only times strictly greater than the
                     // stored one.
-                    System.TimeSpan s = new System.TimeSpan(0, 0, 1);
-                    _currOlSyncTime = _currOlSyncTime.Subtract(s);
+                    System.TimeSpan oneSecond = new System.TimeSpan(0, 0, 1);
+                    _currOlSyncTime = _currOlSyncTime.Subtract(oneSecond);
                     return;
                 }
             } while ((indexStart + 1) <= allValues.Count);
