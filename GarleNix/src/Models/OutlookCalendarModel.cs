@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
-using GarleNix;
 
 
 namespace GarleNix.Models
@@ -367,17 +366,17 @@ namespace GarleNix.Models
                 // dropped and the rest are resolved again. The second result is not checked.
                 if (!newAppointmentItem.Recipients.ResolveAll())
                 {
-                    Recipients nRecipents = newAppointmentItem.Recipients;
+                    Recipients recipients = newAppointmentItem.Recipients;
                     // Outlook collections are 1-based, and deleting an entry shifts the later ones
                     // down. Walking from Count to 1 keeps every index not yet visited pointing at
                     // the same recipient.
-                    for (int k = nRecipents.Count; k > 0; k--)
+                    for (int k = recipients.Count; k > 0; k--)
                     {
-                        if (!nRecipents[k].Sendable || !nRecipents[k].Resolved)
+                        if (!recipients[k].Sendable || !recipients[k].Resolved)
                         {
-                            LogManager.writeToDebug("Address : " + nRecipents[k].Address);
-                            LogManager.writeToDebug("Address : " + nRecipents[k].Name);
-                            nRecipents[k].Delete();
+                            LogManager.writeToDebug("Address : " + recipients[k].Address);
+                            LogManager.writeToDebug("Address : " + recipients[k].Name);
+                            recipients[k].Delete();
                         }
                         
                     }
@@ -431,9 +430,9 @@ namespace GarleNix.Models
                 if (Attendees != null && Attendees.Count > 0)
                 {
                     
-                    Recipients nRecipents = appointmentItem.Recipients;
+                    Recipients recipients = appointmentItem.Recipients;
 
-                    int count = nRecipents.Count;
+                    int count = recipients.Count;
                     if (count > 0)
                     {
                         // Runs backwards so that Remove(i) cannot shift a recipient that is still
@@ -441,19 +440,19 @@ namespace GarleNix.Models
                         // equals some attendee's "email", compared case-sensitively.
                         for (int i = count; i > 0; i--)
                         {
-                            string address = nRecipents[i].Address.ToString();
-                            bool flag = false;
+                            string address = recipients[i].Address.ToString();
+                            bool isAttendee = false;
                             for (int j = 0; j < Attendees.Count; j++)
                             {
-                                Hashtable tempAtt = (Hashtable)Attendees[j];
-                                if (tempAtt["email"].ToString() == address)
+                                Hashtable attendee = (Hashtable)Attendees[j];
+                                if (attendee["email"].ToString() == address)
                                 {
-                                    flag = true;
+                                    isAttendee = true;
                                     break;
                                 }
                             }
 
-                            if (!flag)
+                            if (!isAttendee)
                                 appointmentItem.Recipients.Remove(i);
 
                             
@@ -557,16 +556,16 @@ namespace GarleNix.Models
             // A delete sends only id, module and mode, with no "values" table.
             if (Mode != "delete")
             {
-                Hashtable App = new Hashtable();
+                Hashtable values = new Hashtable();
 
-                App.Add("subject", Subject);
-                App.Add("location", Location);
-                App.Add("description", Description);
+                values.Add("subject", Subject);
+                values.Add("location", Location);
+                values.Add("description", Description);
                 // Times are converted to UTC before formatting. 14:30 local at UTC+2 is sent as "…
                 // 12:30:00".
-                App.Add("start_time", StartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"));
+                values.Add("start_time", StartTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"));
 
-                App.Add("end_time", EndTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"));
+                values.Add("end_time", EndTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"));
 
                 string priority;
                 if (Priority == OlImportance.olImportanceHigh)
@@ -599,17 +598,17 @@ namespace GarleNix.Models
                 // The user's calendar activity type of "Meeting" wins even for appointments that
                 // are not meetings.
                 if (UserModel.getcurrentUserInfo().CalendarActivityType.Equals("Meeting") || Meeting.ToString().Equals("olMeeting"))
-                    App.Add("activitytype", "Meeting");
+                    values.Add("activitytype", "Meeting");
                 else
-                    App.Add("activitytype", "Call");
+                    values.Add("activitytype", "Call");
 
 
                 // Any recipient forces the activity type to "Meeting". The old key is removed
                 // first because Hashtable.Add throws on a duplicate key.
                 if (Recipients != null && Recipients.Count > 0)
                 {
-                    App.Remove("activitytype");
-                    App.Add("activitytype", "Meeting");
+                    values.Remove("activitytype");
+                    values.Add("activitytype", "Meeting");
                     Hashtable attendees = new Hashtable();
 
                     // Recipients is 1-based, so i runs from 1 to Count inclusive. The same i
@@ -622,32 +621,31 @@ namespace GarleNix.Models
                         if (_requiredAttendees != null && _requiredAttendees.IndexOf(Recipients[i].Address) != -1)
                             attendees.Add(i, Recipients[i].Address);
                     }
-                    App.Add("attendees", attendees);
+                    values.Add("attendees", attendees);
                 }
 
-                App.Add("duration_hours", DurationHours);
-                App.Add("duration_minutes", DurationMinutes);
-                App.Add("taskpriority", priority);
-                App.Add("eventstatus", eventstatus);
-                App.Add("taskstatus", " ");
+                values.Add("duration_hours", DurationHours);
+                values.Add("duration_minutes", DurationMinutes);
+                values.Add("taskpriority", priority);
+                values.Add("eventstatus", eventstatus);
+                values.Add("taskstatus", " ");
 
                 if (ReminderSet)
                 {
                     // The server receives the reminder in seconds. A 15-minute reminder is sent as
                     // 900.
-                    TimeSpan tmpminutes = TimeSpan.FromMinutes(Reminder);
-                    App.Add("reminder_time", tmpminutes.TotalSeconds);
+                    values.Add("reminder_time", TimeSpan.FromMinutes(Reminder).TotalSeconds);
                 }
                 else
-                    App.Add("reminder_time", null);
+                    values.Add("reminder_time", null);
 
-                App.Add("visibility", visibility);
+                values.Add("visibility", visibility);
                 // The modification stamp is sent twice, once as local time and once converted to
                 // UTC.
-                App.Add("lastmodifiedtime", LastModifiedTime.ToString("yyyy-MM-dd HH:mm:ss"));
-                App.Add("utclastmodifiedtime", LastModifiedTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"));
+                values.Add("lastmodifiedtime", LastModifiedTime.ToString("yyyy-MM-dd HH:mm:ss"));
+                values.Add("utclastmodifiedtime", LastModifiedTime.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"));
 
-                webServiceArray.Add("values", App);
+                webServiceArray.Add("values", values);
             }
             NorvivoWsValues = webServiceArray;
         }
