@@ -160,9 +160,9 @@ namespace GarleNix.Controllers
                     {
                         try
                         {
-                            string enName = ((MailItem)emailItems[cntSel]).UserProperties["Norvivo"].Value.ToString();
+                            string norvivoMark = ((MailItem)emailItems[cntSel]).UserProperties["Norvivo"].Value.ToString();
                             LogManager.writeToDebug("Checking if the record is already attached");
-                            if (enName == "attached")
+                            if (norvivoMark == "attached")
                             {
                                 LogManager.writeToDebug("Record already attached");
                                 Utils.showInformationDialog("Email you are trying to add is already attached to Norvivo", LanguageTranslator.getTranslatedString("ATTACH_EMAIL_CAPTION"));

@@ -7,18 +7,18 @@ namespace GarleNix.Controllers
     class SearchController
     {
         private String module;
-        private List<NorvivoFieldDetails> fieldName;
+        private List<NorvivoFieldDetails> fields;
         private String searchString;
         /// <summary>
         /// Keeps the last query in fields, then returns whatever
         /// NorvivoSearchModel.getSearchedRecords yields for it.
         /// </summary>
-        public List<NorvivoSearchModel> searchModuleRecords(String moduleName, List<NorvivoFieldDetails> searchFieldName, String searchValue)
+        public List<NorvivoSearchModel> searchModuleRecords(String moduleName, List<NorvivoFieldDetails> searchFields, String searchValue)
         {
             module = moduleName;
-            fieldName = searchFieldName;
+            fields = searchFields;
             searchString = searchValue;
-            return NorvivoSearchModel.getSearchedRecords(module, fieldName, searchString);
+            return NorvivoSearchModel.getSearchedRecords(module, fields, searchString);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace GarleNix.Forms
         {
             ArrayList moduleFilterFieldTypes =getModuleFilterFieldTypes();
             List<NorvivoModuleDescription> modules = outlookUtils.getModulesList(moduleFilterFieldTypes);
-            moduleList.DataSource = (object)modules;
+            moduleList.DataSource = modules;
             moduleList.DisplayMember = "ModuleLabel";
             moduleList.ValueMember = "Module";
             moduleList.SelectedValueChanged += new EventHandler(moduleSelected);
@@ -129,7 +129,6 @@ namespace GarleNix.Forms
                 // This path is taken when no table is cached yet for the module, or on Refresh.
                 NorvivoModuleDescription moduledesc = outlookUtils.getModuleInstance(module,useCache);
                 int columnCount = 3;
-                UserModel userInfo = UserModel.getcurrentUserInfo();
                 Hashtable fieldDetails = moduledesc.getModuleFieldDetails();
                 FieldsSelectionPanel.Controls.Clear();
                 fieldTable = new TableLayoutPanel();
@@ -157,32 +156,32 @@ namespace GarleNix.Forms
                     
                         if (!excludeFieldTypes.Contains(vtfieldDetails.TypeOfData))
                         {
-                            CheckBox fieldLable = new CheckBox();
-                            fieldLable.Text = vtfieldDetails.Label;
-                            fieldLable.Name = vtfieldDetails.Name;
+                            CheckBox fieldCheckBox = new CheckBox();
+                            fieldCheckBox.Text = vtfieldDetails.Label;
+                            fieldCheckBox.Name = vtfieldDetails.Name;
                             // A stored selection for the module alone decides the ticks. Only
                             // without one are email-type fields and entity fields ticked by
                             // default.
                             if (selectedFields.Count > 0)
                             {
                                 if (selectedFields.Contains(vtfieldDetails))
-                                    fieldLable.Checked = true;
+                                    fieldCheckBox.Checked = true;
 
                             }
                             else
                             {
                                 if (autoCheckFieldTypes.Contains(vtfieldDetails.TypeOfData) || entityFields.Contains(vtfieldDetails))
-                                    fieldLable.Checked = true;
+                                    fieldCheckBox.Checked = true;
                             }
                             // count advances for excluded fields too, so row styles follow the
                             // position in the sorted list. The table itself wraps after every 3
                             // checkboxes.
                             if (count % fieldTable.ColumnCount == 0)
                             {
-                                RowStyle stype = new RowStyle(SizeType.AutoSize);
-                                fieldTable.RowStyles.Add(stype);
+                                RowStyle rowStyle = new RowStyle(SizeType.AutoSize);
+                                fieldTable.RowStyles.Add(rowStyle);
                             }
-                            fieldTable.Controls.Add(fieldLable);
+                            fieldTable.Controls.Add(fieldCheckBox);
                         }
                                        
                     count++;
@@ -331,7 +330,7 @@ namespace GarleNix.Forms
             ArrayList emailFields = outlookUtils.getModuleInstance(searchedModule).getEmailFields();
             listOfEmailFields.DataSource = null;
             listOfEmailFields.Items.Clear();
-            listOfEmailFields.DataSource = (object)emailFields;
+            listOfEmailFields.DataSource = emailFields;
             listOfEmailFields.DisplayMember = "Label";
             listOfEmailFields.ValueMember = "Name";
         }
@@ -341,7 +340,7 @@ namespace GarleNix.Forms
             ArrayList emailAddresses = getDistinctEmailAddressOfSelecetedMails();
             listOfEmailAddress.DataSource =null;
             listOfEmailAddress.Items.Clear();
-            listOfEmailAddress.DataSource = (object)emailAddresses;
+            listOfEmailAddress.DataSource = emailAddresses;
         }
 
         private ArrayList getDistinctEmailAddressOfSelecetedMails()
@@ -535,10 +534,10 @@ namespace GarleNix.Forms
 
         private  void loadAutoSearchEmailAddress()
         {
-            Microsoft.Office.Interop.Outlook.MAPIFolder currentCOlder = Utils.getOutlookApplicationObj().ActiveExplorer().CurrentFolder;
+            Microsoft.Office.Interop.Outlook.MAPIFolder currentFolder = Utils.getOutlookApplicationObj().ActiveExplorer().CurrentFolder;
             // In this folder the first distinct recipient is offered instead of the first address
             // from EmailAddress. The folder name must match exactly.
-            if (currentCOlder.Name.Equals("Sent Items"))
+            if (currentFolder.Name.Equals("Sent Items"))
             {
                 ArrayList toEmailAddress = new ArrayList();
                 foreach (OutlookEmaiModel eachOlItem in olEmailItems)
@@ -579,7 +578,6 @@ namespace GarleNix.Forms
 
         private string getSearchPictureDirPath()
         {
-            UserModel logginedUserInfo = UserModel.getcurrentUserInfo();
             return outlookUtils.getImageDirPath();
         }
 
@@ -602,7 +600,6 @@ namespace GarleNix.Forms
         private void hideSeachingInforamtion()
         {
             string picturFilePath = getSearchPictureFilePath();
-            string pictureDirPath = getSearchPictureDirPath();
             if (File.Exists(picturFilePath))
             {
                 hideSearchPicture();
@@ -712,7 +709,6 @@ namespace GarleNix.Forms
                 return;
             }
 
-            EmailController emailController = new EmailController();
             // MultiSelect is off and selection is by full row, so the current cell's row is the
             // selected record.
             selectedRecordId = GridView.CurrentCell.OwningRow.Cells["WsId"].Value.ToString();
@@ -722,8 +718,8 @@ namespace GarleNix.Forms
             searchedModule = selectedRecord.VtModule;
             if (!checkIfEmailFieldIsFilled(selectedRecord))
             {
-                DialogResult dialogRresult = MessageBox.Show(LanguageTranslator.getTranslatedString("ATTACH_EMAIL_EMAIL_ADDRESS_UPDATE_TEXT"), LanguageTranslator.getTranslatedString("ATTACH_EMAIL_EMAIL_ADDRESS_UPDATE_CAPTION"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-                if (dialogRresult == DialogResult.No)
+                DialogResult dialogResult = MessageBox.Show(LanguageTranslator.getTranslatedString("ATTACH_EMAIL_EMAIL_ADDRESS_UPDATE_TEXT"), LanguageTranslator.getTranslatedString("ATTACH_EMAIL_EMAIL_ADDRESS_UPDATE_CAPTION"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                if (dialogResult == DialogResult.No)
                 {                    
                     return;
                 }
@@ -754,7 +750,7 @@ namespace GarleNix.Forms
                 Create.Enabled = false;
                 AddvtigerCRM.Enabled = true;
                 searchValue = SearchPattern.Text;
-                SearchController Searchmodule = new SearchController();
+                SearchController searchController = new SearchController();
                 getSearchFields();
                 // The selection is stored before the empty check, so an empty selection is cached
                 // as well.
@@ -769,7 +765,7 @@ namespace GarleNix.Forms
                 showSearchingInformation();
                 try
                 {
-                    filteredRecords = Searchmodule.searchModuleRecords(module, searchFields, searchValue);
+                    filteredRecords = searchController.searchModuleRecords(module, searchFields, searchValue);
                 }
                 finally
                 {
