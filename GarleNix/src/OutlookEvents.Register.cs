@@ -24,7 +24,7 @@ namespace GarleNix
             ((ApplicationEvents_11_Event)outlookApp).ItemContextMenuDisplay += itemSelectionRightClickMenuEvent;
             ((ApplicationEvents_11_Event)outlookApp).FolderContextMenuDisplay += folderRightClickMenuEvent;
             olOnCloseEvent = (ApplicationEvents_10_Event)outlookApp;
-            olOnCloseEvent.Quit += outlookQuiteEvent;
+            olOnCloseEvent.Quit += outlookQuitEvent;
 
             UserModel currentUser = UserModel.getcurrentUserInfo();
             foreach (string folderId in new string[] { currentUser.SyncContactsFolderId, currentUser.SyncCalendarFolderId, currentUser.SyncTasksFolderId })

@@ -59,7 +59,7 @@ namespace GarleNix
             }
         }
 
-        private void outlookQuiteEvent()
+        private void outlookQuitEvent()
         {
             // Errors are caught so Outlook shutdown is not interrupted; the details go to the
             // debug log.
@@ -86,7 +86,7 @@ namespace GarleNix
         /// <summary>
         /// cancel is never set, so the delete always proceeds even when recording it fails.
         /// </summary>
-        private void beforeDeleteHandler(object item, MAPIFolder moveTO, ref bool cancel)
+        private void beforeDeleteHandler(object item, MAPIFolder moveTo, ref bool cancel)
         {
             try
             {
@@ -123,24 +123,23 @@ namespace GarleNix
         public void degisterItemAddEventForFolder(string folderId)
         {
             // Folder types other than contacts, calendar or tasks fall through with no change.
-            Microsoft.Office.Interop.Outlook.OlItemType type = olAddinUtils.getOlFolderInstance(folderId).DefaultItemType;
+            OlItemType type = olAddinUtils.getOlFolderInstance(folderId).DefaultItemType;
             switch (type)
             {
-                case Microsoft.Office.Interop.Outlook.OlItemType.olContactItem:
+                case OlItemType.olContactItem:
                     // No handler is detached with -=; only the field is cleared before a forced
                     // collection.
                     contactItemAddEvent = null; GC.Collect();
                     break;
 				
-                case Microsoft.Office.Interop.Outlook.OlItemType.olAppointmentItem:
+                case OlItemType.olAppointmentItem:
                     calendarItemAddEvent = null; GC.Collect();
                     break;
 				
-                case Microsoft.Office.Interop.Outlook.OlItemType.olTaskItem:
+                case OlItemType.olTaskItem:
                     taskItemAddEvent = null; GC.Collect();
                     break;
             }
-            return;
         } 
         
         private void itemAddEvent(Object Item)

@@ -27,9 +27,7 @@ namespace GarleNix.Controllers
             try
             {
                 LogManager.writeToLog("Intializing the login operation");
-                
-                UserModel currentUserInfo = UserModel.getcurrentUserInfo();
-              
+
                 LoginForm loginForm = new LoginForm();
                 loginForm.BringToFront();
                 loginForm.ShowDialog();

@@ -179,7 +179,7 @@ namespace GarleNix.Forms
             Type type = model.GetType().GetProperty(propertyName).PropertyType;
             object retObj = model.GetType().GetProperty(propertyName).GetValue(model, null);
             // Any importance other than high or low is shown as normal.
-            if (type.Equals((OlImportance.olImportanceHigh).GetType()))
+            if (type.Equals(typeof(OlImportance)))
             {
                 /*Formatting priority, which is stored as an importance enum*/
                 if (retObj.ToString() == OlImportance.olImportanceHigh.ToString())
@@ -189,7 +189,7 @@ namespace GarleNix.Forms
                 else
                     return LanguageTranslator.getTranslatedString("LBL_NORMAL");
             }
-            else if (type.Equals((OlMeetingStatus.olMeeting).GetType()))
+            else if (type.Equals(typeof(OlMeetingStatus)))
             {
                 //Formatting event status
                 model.setWsValues();
@@ -205,7 +205,7 @@ namespace GarleNix.Forms
                 else if (values[key].ToString().ToLower() == "not held")
                     return LanguageTranslator.getTranslatedString("LBL_NOT_HELD");
             }
-            else if (type.Equals((OlSensitivity.olNormal).GetType()))
+            else if (type.Equals(typeof(OlSensitivity)))
             {
                 // Any sensitivity other than olNormal is shown as private.
                 if (retObj.ToString() == OlSensitivity.olNormal.ToString())

@@ -112,10 +112,9 @@ namespace GarleNix.Forms
              // The remember and auto-login choices are saved only after a successful sign-in. A
              // failed attempt keeps the stored values.
              if(loginResult) { 
-                UserModel updateUser = UserModel.getcurrentUserInfo();
-                if (autoLogin.Checked) updateUser.RememberEnabled = true;
-                else updateUser.RememberEnabled = false;
-                updateUser.AutoLogin = autoLogin.Checked;
+                if (autoLogin.Checked) user.RememberEnabled = true;
+                else user.RememberEnabled = false;
+                user.AutoLogin = autoLogin.Checked;
                 this.Close();
                 // postLogin runs after the dialog has been closed.
                 loginController.postLogin();
@@ -168,32 +167,32 @@ namespace GarleNix.Forms
         {
 
             String helpContent = LanguageTranslator.getTranslatedString("LOGIN_MYPREFERENCE_HELP");
-            Label l = new Label();
-            l.Text = helpContent;
+            Label helpLabel = new Label();
+            helpLabel.Text = helpContent;
             // Screen position comes from the form origin plus the access-key box. With Y 90 and a
             // banner height of 51, the y is Top + 51 + 145, which is Top + 196.
-            Help.ShowPopup(AccessKey, (helpContent), new Point(this.Location.X +AccessKey.Location.X+l.Size.Width, this.Top + pictureBox1.Size.Height + (AccessKey.Location.Y + 55)));
+            Help.ShowPopup(AccessKey, helpContent, new Point(this.Location.X +AccessKey.Location.X+helpLabel.Size.Width, this.Top + pictureBox1.Size.Height + (AccessKey.Location.Y + 55)));
         }
 
         private void usernamehelp_Click(object sender, EventArgs e)
         {
             String helpContent = LanguageTranslator.getTranslatedString("LOGIN_USERNAME_HELP");
-            Label l = new Label();
-            l.Text = helpContent;
+            Label helpLabel = new Label();
+            helpLabel.Text = helpContent;
             // The +21 offset places this popup higher than the access-key popup, near the
             // user-name row.
-            Help.ShowPopup(AccessKey, (helpContent), new Point(this.Location.X + AccessKey.Location.X + l.Size.Width,
+            Help.ShowPopup(AccessKey, helpContent, new Point(this.Location.X + AccessKey.Location.X + helpLabel.Size.Width,
                 this.Top + pictureBox1.Size.Height + (AccessKey.Location.Y + 21)));
         }
 
         private void loginhelp_Click(object sender, EventArgs e)
         {
             String helpContent = LanguageTranslator.getTranslatedString("LOGIN_URL_HELP");
-            Label l = new Label();
-            l.Text = helpContent;
+            Label helpLabel = new Label();
+            helpLabel.Text = helpContent;
             // The -20 offset and the extra 20 in x place this popup near the server-address row.
-            Help.ShowPopup(AccessKey, (helpContent), new Point(this.Location.X +20+ AccessKey.Location.X +l.Size.Width,
-                this.Top + pictureBox1.Size.Height + (AccessKey.Location.Y+-20)));
+            Help.ShowPopup(AccessKey, helpContent, new Point(this.Location.X +20+ AccessKey.Location.X +helpLabel.Size.Width,
+                this.Top + pictureBox1.Size.Height + (AccessKey.Location.Y - 20)));
         }
 
         protected override void Dispose(bool disposing)

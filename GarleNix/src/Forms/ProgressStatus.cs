@@ -91,9 +91,7 @@ namespace GarleNix.Forms
         private DialogResult checkForSyncStop()
         {
             // Button1 is Yes, so pressing Enter confirms the stop.
-            DialogResult _stop = System.Windows.Forms.MessageBox.Show(LanguageTranslator.getTranslatedString("PRGS_STATUS_SYNC_STOP_CONFIRMATION_TEXT"), LanguageTranslator.getTranslatedString("PRGS_STATUS_SYNC_STOP_CONFIRMATION_CAPTION"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
-            
-            return _stop;
+            return System.Windows.Forms.MessageBox.Show(LanguageTranslator.getTranslatedString("PRGS_STATUS_SYNC_STOP_CONFIRMATION_TEXT"), LanguageTranslator.getTranslatedString("PRGS_STATUS_SYNC_STOP_CONFIRMATION_CAPTION"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
         }
 
         private void stopSyncButton_Click(object sender, EventArgs e)
