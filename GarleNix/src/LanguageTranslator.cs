@@ -11,7 +11,7 @@ namespace GarleNix
         /// Caches each loaded language by name, so switching back to a language does not read its
         /// file again.
         /// </summary>
-        static Dictionary<String, Dictionary<String, String>> allLanguageLoader = new Dictionary<string, Dictionary<string, string>>();
+        static Dictionary<String, Dictionary<String, String>> loadedLanguages = new Dictionary<string, Dictionary<string, string>>();
 
         static Dictionary<String, String> languageStringHolder = new Dictionary<string, string>();
         static Utils olAddinUtils = new Utils();
@@ -21,9 +21,9 @@ namespace GarleNix
         {
             // Only the active dictionary is swapped. The file is not read again, so changes to it
             // since the first load are not picked up.
-            if (allLanguageLoader.ContainsKey(languageName))
+            if (loadedLanguages.ContainsKey(languageName))
             {
-                languageStringHolder = allLanguageLoader[languageName];
+                languageStringHolder = loadedLanguages[languageName];
                 return;
             }
             String languageFolderPath = olAddinUtils.getLanguageDirPath();
@@ -34,7 +34,7 @@ namespace GarleNix
             if(!File.Exists(languageFilePath))
                 throw new Exception("The Specified Language doest not exist");
             languageStringHolder = LanguageFileOperator.readLanguageStrings(languageFilePath);
-            allLanguageLoader.Add(languageName, languageStringHolder);
+            loadedLanguages.Add(languageName, languageStringHolder);
         }
 
         public static string getTranslatedString(string messageCode)

@@ -163,7 +163,7 @@ namespace GarleNix.Connectors
             return client.DoQuery(query);
         }
 
-        public string getSearchQuery(string moduleName, List<NorvivoFieldDetails> selectedFeilds, string searchValue)
+        public string getSearchQuery(string moduleName, List<NorvivoFieldDetails> selectedFields, string searchValue)
         {
             // Single quotes are doubled so a value like O'Neil stays inside the quoted LIKE
             // literal.
@@ -172,9 +172,9 @@ namespace GarleNix.Connectors
             search_query.Append("SELECT * From " + moduleName);
             search_query.Append(" WHERE ");
             // An empty field list leaves a bare " WHERE ;".
-            for (int i = 0; i < selectedFeilds.Count; i++)
+            for (int i = 0; i < selectedFields.Count; i++)
             {
-                NorvivoFieldDetails currfield = selectedFeilds[i];
+                NorvivoFieldDetails currfield = selectedFields[i];
                 if (i != 0)
                 {
                     search_query.Append(" or ");
@@ -208,13 +208,13 @@ namespace GarleNix.Connectors
             ArrayList fields = (ArrayList)describeInfo["fields"];
             for (int f = 0; f < fields.Count; f++)
             {
-                Hashtable currFeild = (Hashtable)fields[f];
-                Hashtable typeObj = (Hashtable)currFeild["type"];
+                Hashtable currField = (Hashtable)fields[f];
+                Hashtable typeObj = (Hashtable)currField["type"];
                 // Only text-like field types (string, text, email, phone) are offered as search
                 // fields.
                 if (searchFieldTypes.Contains(typeObj["name"]))
                 {
-                    searchFields.Add(currFeild["name"]);
+                    searchFields.Add(currField["name"]);
                 }
             }
 
@@ -259,14 +259,14 @@ namespace GarleNix.Connectors
                     cleanedVersionList.Add(cleanedVersion[i]);
                 }
 
-                cleanedNorvivoVersion = string.Join(".", (string[])cleanedVersionList.ToArray(System.Type.GetType("System.String")));
+                cleanedNorvivoVersion = string.Join(".", (string[])cleanedVersionList.ToArray(typeof(string)));
             }
 
-            Version sVer = new Version(cleanedNorvivoVersion);
-            Version comparer = new Version("5.10.16");
-            int result = sVer.CompareTo(comparer);
+            Version serverVersion = new Version(cleanedNorvivoVersion);
+            Version compareVersion = new Version("5.10.16");
+            int result = serverVersion.CompareTo(compareVersion);
             LogManager.writeToDebug("CURRENT VERSION : " + client.norvivoVersion);
-            LogManager.writeToDebug("COMPARE VERSION : " + comparer);
+            LogManager.writeToDebug("COMPARE VERSION : " + compareVersion);
             // Servers at or below 5.10.16, and the "6.0.0Beta" build, register with user-only
             // sync; newer ones use user-and-group sync.
             if (result <= 0 || client.norvivoVersion == "6.0.0Beta")
@@ -417,9 +417,9 @@ namespace GarleNix.Connectors
             return client.DoListTypes(filterFieldTypes);
         }
 
-        public Hashtable getModuleListInformation(ArrayList filerFiledTypes)
+        public Hashtable getModuleListInformation(ArrayList filterFieldTypes)
         {
-            Hashtable listTypesResult = this.getModulesList(filerFiledTypes);
+            Hashtable listTypesResult = this.getModulesList(filterFieldTypes);
             Hashtable moduleInformation = null;
             // A missing or non-table "information" yields an empty result instead of a cast
             // failure.
@@ -484,9 +484,9 @@ namespace GarleNix.Connectors
         /// Concatenates the parts, e.g. "5.10.16" becomes 51016; a non-numeric part or a result
         /// over Int32 range makes Convert throw.
         /// </summary>
-        public int norvivoVersionCastToInt(string Version)
+        public int norvivoVersionCastToInt(string version)
         {
-            string[] versionNumbersInStringType = Version.Split('.');
+            string[] versionNumbersInStringType = version.Split('.');
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             foreach (string number in versionNumbersInStringType)
             {

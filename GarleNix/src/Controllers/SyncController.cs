@@ -12,7 +12,7 @@ namespace GarleNix.Controllers
     class SyncController
     {
         string _SyncModule;
-        GarleNix.Models.SyncModel syncModelInfo;
+        SyncModel syncModelInfo;
         Utils olAddinUtils;
 
         public string SyncModule
