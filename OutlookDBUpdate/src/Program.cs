@@ -12,8 +12,8 @@ namespace OutlookDBUpdate
 
         public bool initComponents()
         {
-            string norvivoDBUpdatePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string vtiggerpath = norvivoDBUpdatePath + @"\norvivoCRM Outlook";
+            string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string vtiggerpath = appDataPath + @"\norvivoCRM Outlook";
             // Without the add-in folder under roaming AppData there is nothing to upgrade, so the
             // tool stops before touching any file.
             if (!Directory.Exists(vtiggerpath)) 
@@ -113,18 +113,9 @@ namespace OutlookDBUpdate
             // value.
             cmd.CommandText = "update norvivo_outlook_version set versionno=" + versionno;
 
-
-            try
-            {
-
-                cmd.ExecuteNonQuery();
-                System.Console.WriteLine("TABLE UPDATED");
-            }
-            catch (Exception)
-            {
-                // Main prints the failure and reports no success.
-                throw;
-            }
+            // A failure goes on to Main, which prints it and reports no success.
+            cmd.ExecuteNonQuery();
+            System.Console.WriteLine("TABLE UPDATED");
 
 
            
@@ -139,8 +130,8 @@ namespace OutlookDBUpdate
             try{
            // On success the tool exits without waiting for a key. The failure paths pause so the
            // message stays visible.
-           bool flag = program.initComponents();
-           if (flag)
+           bool initialized = program.initComponents();
+           if (initialized)
            {
                program.updateDatabase();
                System.Console.WriteLine("Success");
