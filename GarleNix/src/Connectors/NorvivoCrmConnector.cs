@@ -363,7 +363,6 @@ namespace GarleNix.Connectors
         public void putSyncRecords(ArrayList values, string synckey)
         {
             this.login();
-            UserModel.getcurrentUserInfo();
             Dictionary<string, string> postData = new Dictionary<string, string>();
             postData.Add("key", synckey);
             postData.Add("element", client.ToJSONString(values));
@@ -395,7 +394,6 @@ namespace GarleNix.Connectors
         public void mapSyncRecords(ArrayList values, string synckey)
         {
             this.login();
-            UserModel.getcurrentUserInfo();
             Dictionary<string, string> postData = new Dictionary<string, string>();
             postData.Add("key", synckey);
             postData.Add("element", client.ToJSONString(values));

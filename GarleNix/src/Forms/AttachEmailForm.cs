@@ -389,13 +389,13 @@ namespace GarleNix.Forms
 
         private void updateEmailAddressForSelectedRecord()
         {
-            Hashtable listOfFieldsToUpate = new Hashtable();
+            Hashtable listOfFieldsToUpdate = new Hashtable();
             // Both combos need a selection. The map holds the chosen field and the record id from
             // the hidden WsId column.
-            listOfFieldsToUpate[listOfEmailFields.SelectedValue.ToString()] = listOfEmailAddress.SelectedValue.ToString();
-            listOfFieldsToUpate["id"] = GridView.CurrentCell.OwningRow.Cells["WsId"].Value.ToString();
+            listOfFieldsToUpdate[listOfEmailFields.SelectedValue.ToString()] = listOfEmailAddress.SelectedValue.ToString();
+            listOfFieldsToUpdate["id"] = GridView.CurrentCell.OwningRow.Cells["WsId"].Value.ToString();
             NorvivoCrmConnector connector = new NorvivoCrmConnector();
-            connector.updateFields(listOfFieldsToUpate);
+            connector.updateFields(listOfFieldsToUpdate);
         }
 
         private void updateEmailAddressInDataGridViewForSelectedRecord()
@@ -425,9 +425,9 @@ namespace GarleNix.Forms
                 ypos = ypos + getGapBetweenTwoEmailBodyPanels();
                 Point subjectPanelLocation = new Point(leftMargin(), ypos);
                 int subjectwidth = emailSubjectPanels.Width - rightMargin();
-                Size subjectPaneslSize = new Size(subjectwidth, 22);
+                Size subjectPanelSize = new Size(subjectwidth, 22);
                 string subjectPanelName = getEmailSubjectPanelName(emailBodyItem);
-                Panel subjectPanel = createSubjectPanel(subjectPanelName, subjectPanelLocation, subjectPaneslSize,deHighlightColor);
+                Panel subjectPanel = createSubjectPanel(subjectPanelName, subjectPanelLocation, subjectPanelSize,deHighlightColor);
                 subjectPanel.Visible = true;
                 subjectPanel.Enabled = true;
                 ypos = ypos + subjectPanel.Size.Height;
@@ -439,8 +439,8 @@ namespace GarleNix.Forms
                 Point emailSubjectLabelLocation = new Point(getLeftMarginForSubjectLabel(), getTopMarginForSubjectLabel());
                 Size emailSubjectLabelSize = new Size(subjectPanel.Width, 13);
                 string emailSubjectLabelName = getEmailSubjectLabelName(emailBodyItem);
-                string eamailSubjectLabelValue = emailBodyItem.Subject;
-                Label emailSubjectLabel = createEmailSubjectLabel(emailSubjectLabelName, eamailSubjectLabelValue, emailSubjectLabelLocation, emailSubjectLabelSize);
+                string emailSubjectLabelValue = emailBodyItem.Subject;
+                Label emailSubjectLabel = createEmailSubjectLabel(emailSubjectLabelName, emailSubjectLabelValue, emailSubjectLabelLocation, emailSubjectLabelSize);
                 emailSubjectLabel.Click += new System.EventHandler(this.emailSubjectClick);
                 emailSubjectLabel.MouseHover += new System.EventHandler(this.emailSubjectLabelMouseHover);
                 emailSubjectLabel.MouseLeave += new System.EventHandler(this.emailSubjectLabelMouseLeave);
@@ -461,10 +461,10 @@ namespace GarleNix.Forms
             }
         }
 
-        private Panel createSubjectPanel(String panelName, Point location, Size panelSiZe, Color backColor)
+        private Panel createSubjectPanel(String panelName, Point location, Size panelSize, Color backColor)
         {
             Panel emailSubjectPanel = new Panel();
-            setPropertiesForEmailBodyPanel(emailSubjectPanel, panelName, location, panelSiZe, backColor);
+            setPropertiesForEmailBodyPanel(emailSubjectPanel, panelName, location, panelSize, backColor);
             return emailSubjectPanel;
         }
 
@@ -583,11 +583,11 @@ namespace GarleNix.Forms
 
         private void showSearchingInformation()
         {
-            string picturFilePath = getSearchPictureFilePath();
-            LogManager.writeToDebug(picturFilePath);
+            string pictureFilePath = getSearchPictureFilePath();
+            LogManager.writeToDebug(pictureFilePath);
             // Show and hide test the same file, so it must not appear or vanish between the two
             // calls; otherwise the indicator that was shown is not the one hidden.
-            if (File.Exists(picturFilePath))
+            if (File.Exists(pictureFilePath))
             {
                 showSearchPicture();
             }
@@ -599,8 +599,8 @@ namespace GarleNix.Forms
 
         private void hideSeachingInforamtion()
         {
-            string picturFilePath = getSearchPictureFilePath();
-            if (File.Exists(picturFilePath))
+            string pictureFilePath = getSearchPictureFilePath();
+            if (File.Exists(pictureFilePath))
             {
                 hideSearchPicture();
             }

@@ -327,8 +327,6 @@ namespace GarleNix.Models
 
         public void localCreate()
         {
-
-            Utils.getOutlookApplicationObj();
             UserModel CurrentUserModel = UserModel.getcurrentUserInfo();
             MAPIFolder folder = olAddinUtils.getOlFolderInstance(CurrentUserModel.SyncCalendarFolderId);
             AppointmentItem newAppointmentItem = (AppointmentItem)folder.Items.Add(OlItemType.olAppointmentItem);
